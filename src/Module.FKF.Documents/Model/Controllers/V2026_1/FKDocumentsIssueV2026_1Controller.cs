@@ -1,0 +1,27 @@
+using Asp.Versioning;
+using Microsoft.Extensions.Logging;
+using PrilaDex.WebAPI.Attributes;
+using PrilaDex.WebAPI.Interface.Attributes;
+using PrilaDex.WebAPI.Interface.FKF.Documents.ViewModels.V2026_1;
+using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces;
+using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.V2026_1;
+
+namespace PrilaDex.WebAPI.Module.FKF.Documents.Controllers.V2026_1
+{
+    [ApiVersion(2026.1)]
+    [ControllerName("FKDocumentsIssue")]
+    [AuthorizeSession]
+    [ExceptionLogHandling]
+    public class FKDocumentsIssueV2026_1Controller : FKDocumentsIssueController
+    {
+        public FKDocumentsIssueV2026_1Controller(
+            ILogger logger,
+            IDocumentIssueService<CustomDocumentIssueV2026_1Request> customIssueDocumentService,
+            IDocumentIssueService<SaleDocumentIssueV2026_1Request> saleDocumentIssueService,
+            IDocumentIssueService<PurchaseDocumentIssueV2026_1Request> purchaseDocumentIssueService,
+            Interfaces.V2026_1.IDocumentService documentService)
+            : base(logger, customIssueDocumentService, saleDocumentIssueService, purchaseDocumentIssueService, documentService)
+        {
+        }
+    }
+}

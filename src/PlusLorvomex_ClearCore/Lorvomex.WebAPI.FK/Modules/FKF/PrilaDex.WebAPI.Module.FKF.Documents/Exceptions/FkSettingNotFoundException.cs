@@ -1,0 +1,9 @@
+using System;
+
+namespace PrilaDex.WebAPI.Module.FKF.Documents.Exceptions
+{
+    public class FkSettingNotFoundException : Exception
+    {
+        public FkSettingNotFoundException(string message) : base(message) { }
+    }
+}

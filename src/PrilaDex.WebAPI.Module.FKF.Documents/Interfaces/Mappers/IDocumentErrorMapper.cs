@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using PrilaDex.WebAPI.Interface.FKF.Documents.ViewModels;
+using PrilaDex.WebAPI.ITGInterchange.Interface.Interfaces;
+
+namespace PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.Mappers
+{
+    /// <summary>
+    /// Interfejs mappera błędów dokumentu
+    /// </summary>
+    public interface IDocumentErrorMapper
+    {
+        /// <summary>
+	    /// Mapuje model domenowy do modelu zewnętrznego
+	    /// </summary>
+	    /// <param name="model">Model domenowy</param>
+	    /// <returns>Model zewnętrzny</returns>
+        List<DocumentMessage> Map(CDocErrors model);
+    }
+}
