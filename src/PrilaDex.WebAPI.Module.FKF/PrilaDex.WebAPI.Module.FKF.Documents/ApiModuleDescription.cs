@@ -1,4 +1,3 @@
-using Asp.Versioning.ApiExplorer;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

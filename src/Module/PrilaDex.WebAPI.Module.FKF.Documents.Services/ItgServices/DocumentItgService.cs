@@ -18,6 +18,8 @@ using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces;
 using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.Mappers;
 using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.V2026_1;
 using PrilaDex.WebAPI.Module.FKF.Documents.Models;
+using IDocumentService = PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.V2026_1.IDocumentService;
+using IDocumentMapper = PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.V2026_1.IDocumentMapper;
 
 namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.ItgService
 {

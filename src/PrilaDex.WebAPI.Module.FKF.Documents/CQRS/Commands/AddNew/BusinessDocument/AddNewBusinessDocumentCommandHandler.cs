@@ -23,6 +23,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.CQRS.Commands.AddNew.BusinessDocu
 	using PrilaDex.WebAPI.Module.FKF.Common.Exceptions;
 
 	using ILogger = Microsoft.Extensions.Logging.ILogger;
+	using IDocumentService = PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.V2026_1.IDocumentService;
 
 	public class AddNewBusinessDocumentCommandHandler : IRequestHandler<AddNewBusinessDocumentCommandRequest, Result<DocumentV2026_1Response>>
 	{

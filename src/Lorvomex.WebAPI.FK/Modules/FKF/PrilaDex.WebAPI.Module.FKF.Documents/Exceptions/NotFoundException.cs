@@ -1,0 +1,8 @@
+using System;
+
+namespace PrilaDex.WebAPI.Module.FKF.Documents.Exceptions
+{
+    public class NotFoundException : Exception
+    {
+    }
+}
