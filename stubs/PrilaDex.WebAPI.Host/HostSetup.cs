@@ -21,6 +21,8 @@ using MediatR;
 using Microsoft.Extensions.Logging;
 using PrilaDex.WebAPI.DAL;
 using PrilaDex.WebAPI.DAL.Interfaces;
+using PrilaDex.WebAPI.ITGConnection.Interfaces;
+using PrilaDex.WebAPI.ITGConnection.Objects;
 using PrilaDex.WebAPI.Module.FKF.Documents;
 using Unity;
 using Unity.Lifetime;
@@ -45,6 +47,7 @@ namespace PrilaDex.WebAPI.Host
             container.RegisterFactory<IConnectionContainer>(c => new ConnectionContainer(ConnectionString), new HierarchicalLifetimeManager());
             container.RegisterType<ISQLHelper, SQLHelper>("FKF", new HierarchicalLifetimeManager());
             container.RegisterInstance<IDbContextFactory<WebApiDbContext>>(new WebApiDbContextFactory(ConnectionString));
+            container.RegisterSingleton<IItgConnectionPool, ItgConnectionPool>();
             // HOST-SERVICES
 
             new ApiModuleDescription(container).Configure();

@@ -25,3 +25,70 @@ $$ SELECT "id", "dSkrot", "dNazwa", "rokId", "dWzor" FROM fk.def_dok WHERE "rokI
 CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocumentTypes_RetrieveByCodeAndYearOid(Code text, YearOid int)
 RETURNS TABLE (Oid int, Code text, Name text, YearOid int, "Character" int) LANGUAGE sql AS
 $$ SELECT "id", "dSkrot", "dNazwa", "rokId", "dWzor" FROM fk.def_dok WHERE "dSkrot" = $1 AND "rokId" = $2 $$;
+
+-- Contractors, bank accounts, countries, currency tables (FK common module's checks)
+CREATE TABLE IF NOT EXISTS dbo.WS_FKContractors (Position int PRIMARY KEY, Code text, Name text, Nip text);
+CREATE TABLE IF NOT EXISTS dbo.WS_FKBankAccounts (Id int PRIMARY KEY, Position int NOT NULL);
+CREATE TABLE IF NOT EXISTS dbo.WS_FKCountries (Code text PRIMARY KEY, IsActive boolean NOT NULL DEFAULT true, IsEU boolean NOT NULL DEFAULT true);
+CREATE TABLE IF NOT EXISTS dbo.WS_FKCurrencyTables (Id int NOT NULL, Currency text NOT NULL, PRIMARY KEY (Id, Currency));
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKContractors_IsExistByPosition("position" int) RETURNS int LANGUAGE sql AS
+$$ SELECT coalesce((SELECT c.Position FROM dbo.WS_FKContractors c WHERE c.Position = $1), 0) $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKContractors_IsExistByCode(Code text) RETURNS int LANGUAGE sql AS
+$$ SELECT coalesce((SELECT min(c.Position) FROM dbo.WS_FKContractors c WHERE c.Code = $1), 0) $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKContractors_IsExistByNip(Nip text) RETURNS int LANGUAGE sql AS
+$$ SELECT coalesce((SELECT min(c.Position) FROM dbo.WS_FKContractors c WHERE c.Nip = $1), 0) $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKBankAccounts_IsExistByPosition(BankAccountId int, "position" int) RETURNS int LANGUAGE sql AS
+$$ SELECT coalesce((SELECT b.Id FROM dbo.WS_FKBankAccounts b WHERE b.Id = $1 AND b.Position = $2), 0) $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKCountries_IsActiveInEU(Code text) RETURNS int LANGUAGE sql AS
+$$ SELECT count(*)::int FROM dbo.WS_FKCountries c WHERE c.Code = $1 AND c.IsActive AND c.IsEU $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKCurrencyTables_IsExist(CurrencyTableId int, Currency text) RETURNS int LANGUAGE sql AS
+$$ SELECT coalesce((SELECT t.Id FROM dbo.WS_FKCurrencyTables t WHERE t.Id = $1 AND t.Currency = $2), -1) $$;
+
+-- Document list (buffer, accounting books, interim schemes), relations
+CREATE TABLE IF NOT EXISTS dbo.WS_FKDocuments (Oid int NOT NULL, YearOid int NOT NULL, Source int NOT NULL, DocumentNumber text,
+  TypeCode text, NumberInSeries int NOT NULL DEFAULT 0, Content text, DocumentDate date, PeriodDate date, OperationDate date,
+  IssueDate date, ReceiptDate date, ContractorPosition int, Value numeric(18,2) NOT NULL DEFAULT 0,
+  ValuePLN numeric(18,2) NOT NULL DEFAULT 0, Currency text, PRIMARY KEY (Oid, YearOid));
+CREATE TABLE IF NOT EXISTS dbo.WS_FKDocumentRelations (DocumentOid int NOT NULL, YearOid int NOT NULL, RelatedOid int NOT NULL, RelatedYearOid int NOT NULL);
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveAll() RETURNS SETOF dbo.WS_FKDocuments LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKDocuments ORDER BY YearOid, Oid $$;
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveAllByYearOidAndSourceWithinDateRange(YearOid int, Source int, DateFrom date, DateTo date)
+RETURNS SETOF dbo.WS_FKDocuments LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKDocuments d WHERE d.YearOid = $1 AND d.Source = $2 AND d.DocumentDate BETWEEN $3 AND $4 ORDER BY d.DocumentDate, d.Oid $$;
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveAllByYearOidAndSourceAndContractorPositionWithinDateRange(YearOid int, Source int, ContractorPosition int, DateFrom date, DateTo date)
+RETURNS SETOF dbo.WS_FKDocuments LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKDocuments d WHERE d.YearOid = $1 AND d.Source = $2 AND d.ContractorPosition = $3 AND d.DocumentDate BETWEEN $4 AND $5 ORDER BY d.DocumentDate, d.Oid $$;
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveCountByYearOidAndSourceAndDocumentNumber(YearOid int, Source int, DocumentNumber text)
+RETURNS int LANGUAGE sql AS
+$$ SELECT count(*)::int FROM dbo.WS_FKDocuments d WHERE d.YearOid = $1 AND d.Source = $2 AND d.DocumentNumber = $3 $$;
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveDocumentRelationsByDocumentOidAndYearOid(DocumentOid int, YearOid int)
+RETURNS TABLE (Oid int, YearOid int, DocumentNumber text, DocumentDate date) LANGUAGE sql AS
+$$ SELECT d.Oid, d.YearOid, d.DocumentNumber, d.DocumentDate FROM dbo.WS_FKDocumentRelations r
+   JOIN dbo.WS_FKDocuments d ON d.Oid = r.RelatedOid AND d.YearOid = r.RelatedYearOid
+   WHERE r.DocumentOid = $1 AND r.YearOid = $2 ORDER BY d.Oid $$;
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveDocumentsCount() RETURNS int LANGUAGE sql AS
+$$ SELECT count(*)::int FROM dbo.WS_FKDocuments $$;
+
+-- Features of documents (Kind 0) and of document records (Kind 1)
+CREATE TABLE IF NOT EXISTS dbo.WS_FKFeatures (Oid int NOT NULL, YearOid int NOT NULL, Kind int NOT NULL, Name text, Description text,
+  BufferOnly boolean NOT NULL DEFAULT false, PRIMARY KEY (Oid, YearOid, Kind));
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_RetrieveAllOfDocuments() RETURNS SETOF dbo.WS_FKFeatures LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKFeatures f WHERE f.Kind = 0 ORDER BY f.YearOid, f.Oid $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_RetrieveAllOfDocumentsByYearOid(YearOid int) RETURNS SETOF dbo.WS_FKFeatures LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKFeatures f WHERE f.Kind = 0 AND f.YearOid = $1 ORDER BY f.Oid $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_RetrieveAllOfDocumentRecords() RETURNS SETOF dbo.WS_FKFeatures LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKFeatures f WHERE f.Kind = 1 ORDER BY f.YearOid, f.Oid $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_RetrieveAllOfDocumentRecordsByYearOid(YearOid int) RETURNS SETOF dbo.WS_FKFeatures LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKFeatures f WHERE f.Kind = 1 AND f.YearOid = $1 ORDER BY f.Oid $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_IsExistOfDocumentByOidAndYearOid(Oid int, YearOid int, BufferOnly boolean) RETURNS int LANGUAGE sql AS
+$$ SELECT coalesce((SELECT f.Oid FROM dbo.WS_FKFeatures f WHERE f.Kind = 0 AND f.Oid = $1 AND f.YearOid = $2 AND (NOT $3 OR f.BufferOnly)), -1) $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_IsExistOfDocumentRecordByOidAndYearOid(Oid int, YearOid int, BufferOnly boolean) RETURNS int LANGUAGE sql AS
+$$ SELECT coalesce((SELECT f.Oid FROM dbo.WS_FKFeatures f WHERE f.Kind = 1 AND f.Oid = $1 AND f.YearOid = $2 AND (NOT $3 OR f.BufferOnly)), -1) $$;

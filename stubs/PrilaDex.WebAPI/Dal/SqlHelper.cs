@@ -115,7 +115,7 @@ namespace PrilaDex.WebAPI.DAL
 
         private NpgsqlCommand Procedure(string procedureName, List<SqlParameter> parameters)
         {
-            var arguments = (parameters ?? new List<SqlParameter>()).Select(p => $"{Name(p)} => @{Name(p)}");
+            var arguments = (parameters ?? new List<SqlParameter>()).Select(p => $"\"{Name(p).ToLowerInvariant()}\" => @{Name(p)}");
             return Command($"SELECT * FROM {procedureName}({string.Join(", ", arguments)})", parameters);
         }
 

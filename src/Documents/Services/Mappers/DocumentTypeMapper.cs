@@ -3,6 +3,7 @@ using PrilaDex.WebAPI.Interface.FKF.Documents.ViewModels;
 using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.Mappers;
 using PrilaDex.WebAPI.Module.FKF.Documents.Models;
 using System.Collections.Generic;
+using ViewModels = PrilaDex.WebAPI.Interface.FKF.Documents.ViewModels;
 
 namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
 {
