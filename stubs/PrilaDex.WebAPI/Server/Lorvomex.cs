@@ -1,0 +1,59 @@
+// Stand-in for the Lorvomex and Symfonia server libraries (not available here; Lorvomex.WebApi.Infrastructure.DbContextFactory and the EF context are the module's): only what the module uses.
+using System.Collections.Generic;
+using AutoMapper;
+using Lorvomex.WebAPI.FK.Configurator.DataTransfer;
+using PrilaDex.WebAPI.Interface.Enums.FKConfigurator;
+using Unity;
+
+namespace Lorvomex.WebApi.Infrastructure
+{
+    public static class UnityContainerExtensions
+    {
+        /// <summary>Registers the profile as a named AutoMapper.Profile, so the host builds IMapper from container.ResolveAll&lt;Profile&gt;().</summary>
+        public static IUnityContainer RegisterAutoMapperProfile<T>(this IUnityContainer container) where T : Profile
+        {
+            return container.RegisterType<Profile, T>(typeof(T).FullName);
+        }
+    }
+}
+
+namespace Symfonia.WebApi.Domain.Interfaces
+{
+    /// <summary>A validation that reports errors by throwing.</summary>
+    public interface IValidationThatThrowsException<T>
+    {
+        void Validate(T item);
+    }
+}
+
+namespace Lorvomex.WebApi.Domain.Interfaces
+{
+    /// <summary>The same validation under the name the module registers; an instance serves callers of either name.</summary>
+    public interface IValidationThatThrowsException<T> : Symfonia.WebApi.Domain.Interfaces.IValidationThatThrowsException<T>
+    {
+    }
+}
+
+namespace Lorvomex.WebAPI.FK.Configurator.DataTransfer
+{
+    /// <summary>An additional dictionary of the FK configurator.</summary>
+    public class AdditionalDictionaryElement
+    {
+        public string Code { get; set; }
+
+        public DictionaryWorkMode DictionaryWorkMode { get; set; }
+    }
+}
+
+namespace Lorvomex.WebAPI.FK.Configurator.Utils
+{
+    /// <summary>Reads the FK configurator's settings.</summary>
+    public class Repository
+    {
+        /// <summary>Not wired to the FK database yet: no additional dictionary is configured.</summary>
+        public List<AdditionalDictionaryElement> RetrieveAdditionalDictionaryElements()
+        {
+            return new List<AdditionalDictionaryElement>();
+        }
+    }
+}
