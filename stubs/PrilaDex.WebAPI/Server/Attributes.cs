@@ -64,7 +64,7 @@ namespace PrilaDex.WebAPI.Interface.Attributes
     public class WebApiRouteAttribute : Attribute
     {
         public WebApiRouteAttribute(string routeName = "", bool isScopedToApiController = false, bool includeControllerNameInRoute = false,
-            bool includeWildcard = false, bool includeDataSource = false, bool includeTildeSlash = false)
+            bool includeWildcard = false)
         {
             Template = routeName ?? string.Empty;
         }

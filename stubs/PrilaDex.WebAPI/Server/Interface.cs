@@ -34,16 +34,13 @@ namespace PrilaDex.WebAPI.Interface.Enums
         InvoicePurchase = 2,
         PurchaseInvoice = 2,
         FK_DocumentPurchaseInvoice = 2,
-        fkKPI = 2,
         VAT_Purchase = 2,
-        BookkeepingDocument = 2,
         ReversalDocument = 2,
 
         [EnumPolishName("Faktura sprzedaży")]
         InvoiceSale = 3,
         SaleInvoice = 3,
         FK_DocumentSalesInvoice = 3,
-        VATDocument = 3,
         SaleCorrection = 3,
         VatRegistryReceiptDocument = 3,
         CorrectionOfDocument = 3,
@@ -52,8 +49,6 @@ namespace PrilaDex.WebAPI.Interface.Enums
         FreeDocumentPurchase = 11,
         PurchaseInvoiceCorrection = 11,
         FK_DocumentPurchaseInvoiceCorrection = 11,
-        fkKKPI = 11,
-        JournalDocument = 11,
         CorrectiveDocument = 11,
         MagazineCorrection = 11,
         ReversalDocumentCorrections = 11,
@@ -62,7 +57,6 @@ namespace PrilaDex.WebAPI.Interface.Enums
         FreeDocumentSale = 12,
         SaleInvoiceCorrection = 12,
         FK_DocumentSalesInvoiceCorrection = 12,
-        Warrant = 12,
         IncorrectCorrectiveDocument = 12,
         FinanceCorrection = 12,
         CorrectionOfDocumentCorrections = 12,
@@ -104,19 +98,18 @@ namespace PrilaDex.WebAPI.Interface.Enums
         CIT_PIT = 2
     }
 
-    /// <summary>Parallel record; the order matters (compared &gt; None, &gt; Single).</summary>
+    /// <summary>Parallel record (2025 and 2026.2 name the same kinds differently); the order matters (compared &gt; None).</summary>
     public enum enumParallelType
     {
         None = 0,
-        Single = 1,
-        NotPass = 2,
-        ValSpecial = 2,
-        OnlyPass = 3,
-        EuroVATSpecial = 3,
-        PurchaseVat = 4,
-        AmountVATSpecial = 4,
-        SalesVat = 5,
-        Debt7 = 5
+        NotPass = 1,
+        ValSpecial = 1,
+        OnlyPass = 2,
+        EuroVATSpecial = 2,
+        PurchaseVat = 3,
+        AmountVATSpecial = 3,
+        SalesVat = 4,
+        Debt7 = 4
     }
 
     public enum enumSideType
@@ -187,7 +180,6 @@ namespace PrilaDex.WebAPI.Interface.Enums.FKConfigurator
     {
         Company = 1,
         Position = 1,
-        TYPE_KONTRAHENT = 1,
         ContractorType = 2,
         ContractorsKind = 2,
         Department = 3,
