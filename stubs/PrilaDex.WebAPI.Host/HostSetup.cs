@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Web.Http;
 using System.Web.Http.Controllers;
 using System.Web.Http.Dependencies;
+using System.Web.Http.Dispatcher;
 using System.Web.Http.Routing;
 using Asp.Versioning;
 using AutoMapper;
@@ -19,11 +20,17 @@ using Lorvomex.WebApi.Infrastructure;
 using Lorvomex.WebApi.Infrastructure.DbContextFactory;
 using MediatR;
 using Microsoft.Extensions.Logging;
+using PrilaDex.WebAPI.Base.Interfaces;
 using PrilaDex.WebAPI.DAL;
 using PrilaDex.WebAPI.DAL.Interfaces;
 using PrilaDex.WebAPI.ITGConnection.Interfaces;
 using PrilaDex.WebAPI.ITGConnection.Objects;
+using PrilaDex.WebAPI.Module.FKF.Common.Interfaces;
+using PrilaDex.WebAPI.Module.FKF.Common.Interfaces.Mappers;
+using PrilaDex.WebAPI.Module.FKF.Common.Mappers;
+using PrilaDex.WebAPI.Module.FKF.Common.Services;
 using PrilaDex.WebAPI.Module.FKF.Documents;
+using PrilaDex.WebAPI.Services;
 using Unity;
 using Unity.Lifetime;
 
@@ -48,7 +55,11 @@ namespace PrilaDex.WebAPI.Host
             container.RegisterType<ISQLHelper, SQLHelper>("FKF", new HierarchicalLifetimeManager());
             container.RegisterInstance<IDbContextFactory<WebApiDbContext>>(new WebApiDbContextFactory(ConnectionString));
             container.RegisterSingleton<IItgConnectionPool, ItgConnectionPool>();
-            // HOST-SERVICES
+            container.RegisterType<ILogService, ConsoleLogService>();
+            container.RegisterType<IMessageBus, ConsoleMessageBus>();
+            container.RegisterType<ISessionFactory, SessionFactory>();
+            container.RegisterType<ICommonService, CommonService>();
+            container.RegisterType<IMarkerMapper, MarkerMapper>();
 
             new ApiModuleDescription(container).Configure();
 
@@ -57,6 +68,7 @@ namespace PrilaDex.WebAPI.Host
             container.RegisterFactory<IMediator>(c => new Mediator(new UnityResolver(c)));
 
             var config = new HttpConfiguration { DependencyResolver = new UnityResolver(container) };
+            config.Services.Replace(typeof(IHttpControllerSelector), new ControllerSelector(config));
             config.MapHttpAttributeRoutes(new VersionedRouteProvider());
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
             config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
@@ -120,6 +132,24 @@ namespace PrilaDex.WebAPI.Host
             {
                 context.Response.Close();
             }
+        }
+
+        /// <summary>
+        /// Lists every controller for the attribute routes: the default list drops names that differ only by case
+        /// (FKDocumentsIssueController at 2025.x and FkDocumentsIssueController at 2026.0).
+        /// </summary>
+        private class ControllerSelector : DefaultHttpControllerSelector
+        {
+            private readonly HttpConfiguration _config;
+
+            public ControllerSelector(HttpConfiguration config) : base(config)
+            {
+                _config = config;
+            }
+
+            public override IDictionary<string, HttpControllerDescriptor> GetControllerMapping() =>
+                _config.Services.GetHttpControllerTypeResolver().GetControllerTypes(_config.Services.GetAssembliesResolver())
+                    .ToDictionary(t => t.FullName, t => new HttpControllerDescriptor(_config, t.Name, t));
         }
 
         /// <summary>Serves each action marked WebApiRoute at api/v{version}/{ControllerName}/{template} for each version of its class.</summary>

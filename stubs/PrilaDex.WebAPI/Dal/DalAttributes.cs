@@ -19,3 +19,20 @@ namespace PrilaDex.WebAPI.DAL.Attributes
         public string TableName { get; set; }
     }
 }
+
+namespace PrilaDex.WebAPI.DAL.SQLCreator.Interfaces
+{
+    /// <summary>Moduł z własnymi skryptami SQL (serwer aktualizuje nimi bazę; tu schemat ładuje stubs/sql).</summary>
+    public interface ISQLModule
+    {
+    }
+
+    public interface ISQLCreator
+    {
+    }
+
+    public enum enumSQLModuleType
+    {
+        Api
+    }
+}

@@ -41,6 +41,7 @@ namespace PrilaDex.WebAPI.Interface.Enums
         InvoiceSale = 3,
         SaleInvoice = 3,
         FK_DocumentSalesInvoice = 3,
+        VAT_Sale = 3,
         SaleCorrection = 3,
         VatRegistryReceiptDocument = 3,
         CorrectionOfDocument = 3,
@@ -62,6 +63,7 @@ namespace PrilaDex.WebAPI.Interface.Enums
         CorrectionOfDocumentCorrections = 12,
 
         VAT_MarginPurchase = 301,
+        VAT_MarginSale = 306,
         PZ = 302,
         dcFeePaid = 302,
         ZZ = 303,

@@ -1,4 +1,4 @@
-// Stand-in for the Lorvomex and Symfonia server libraries (not available here; Lorvomex.WebApi.Infrastructure.DbContextFactory and the EF context are the module's): only what the module uses.
+// Stand-in for the Lorvomex server libraries (not available here; Lorvomex.WebApi.Infrastructure.DbContextFactory and the EF context are the module's): only what the module uses.
 using System.Collections.Generic;
 using AutoMapper;
 using Lorvomex.WebAPI.FK.Configurator.DataTransfer;
@@ -17,20 +17,12 @@ namespace Lorvomex.WebApi.Infrastructure
     }
 }
 
-namespace Symfonia.WebApi.Domain.Interfaces
+namespace Lorvomex.WebApi.Domain.Interfaces
 {
     /// <summary>A validation that reports errors by throwing.</summary>
     public interface IValidationThatThrowsException<T>
     {
         void Validate(T item);
-    }
-}
-
-namespace Lorvomex.WebApi.Domain.Interfaces
-{
-    /// <summary>The same validation under the name the module registers; an instance serves callers of either name.</summary>
-    public interface IValidationThatThrowsException<T> : Symfonia.WebApi.Domain.Interfaces.IValidationThatThrowsException<T>
-    {
     }
 }
 

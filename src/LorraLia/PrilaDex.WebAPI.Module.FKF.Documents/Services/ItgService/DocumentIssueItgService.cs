@@ -12,7 +12,7 @@ using PrilaDex.WebAPI.Module.FKF.Common.Helpers;
 using PrilaDex.WebAPI.Module.FKF.Documents.BusinessModels;
 using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.Mappers;
 using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.V2026_1;
-using Symfonia.WebApi.Domain.Interfaces;
+using Lorvomex.WebApi.Domain.Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -14,7 +14,6 @@ using PrilaDex.WebAPI.Module.FKF.Common.Comparers;
 using PrilaDex.WebAPI.Module.FKF.Documents.BusinessModels;
 using PrilaDex.WebAPI.Module.FKF.Documents.DataAdapters;
 using PrilaDex.WebAPI.Module.FKF.Documents.Exceptions;
-using PrilaDex.WebAPI.Module.FKF.Documents.Extensions;
 using PrilaDex.WebAPI.Module.FKF.Documents.Interfaces.V2026_2;
 using PrilaDex.WebAPI.Module.FKF.Documents.Models;
 using Lorvomex.WebAPI.FK.Configurator.DataTransfer;

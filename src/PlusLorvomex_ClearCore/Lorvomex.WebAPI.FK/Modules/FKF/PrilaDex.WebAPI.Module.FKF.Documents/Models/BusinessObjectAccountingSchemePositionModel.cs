@@ -1,7 +1,7 @@
 using PrilaDex.WebAPI.DAL;
 using PrilaDex.WebAPI.DAL.Attributes;
 using PrilaDex.WebAPI.Interface.Enums;
-using static PrilaDex.WebAPI.Interface.Enums.FKConfigurator;
+using PrilaDex.WebAPI.Interface.Enums.FKConfigurator;
 
 namespace PrilaDex.WebAPI.Module.FKF.Documents.Models
 {
