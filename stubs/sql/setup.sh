@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Installs what the module needs to build and run here (Mono, PostgreSQL), starts PostgreSQL, creates the role and
-# database named by the host's default settings, and loads schema.sql. Running it again does no harm.
+# database named by the host's default settings, and loads schema.sql and the schema-*.sql files. Running it again does no harm.
 set -euo pipefail
 here=$(cd "$(dirname "$0")" && pwd)
 
@@ -21,4 +21,6 @@ as_postgres -tc "SELECT 1 FROM pg_roles WHERE rolname = 'fkdocs'" | grep -q 1 \
   || as_postgres -c "CREATE ROLE fkdocs LOGIN PASSWORD 'fkdocs'"
 as_postgres -tc "SELECT 1 FROM pg_database WHERE datname = 'fkdocs'" | grep -q 1 \
   || as_postgres -c "CREATE DATABASE fkdocs OWNER fkdocs"
-PGPASSWORD=fkdocs psql -h 127.0.0.1 -U fkdocs -d fkdocs -v ON_ERROR_STOP=1 -q -f "$here/schema.sql"
+for file in "$here/schema.sql" "$here"/schema-*.sql; do
+  if [ -f "$file" ]; then PGPASSWORD=fkdocs psql -h 127.0.0.1 -U fkdocs -d fkdocs -v ON_ERROR_STOP=1 -q -f "$file"; fi
+done
