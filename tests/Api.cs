@@ -7,6 +7,9 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Npgsql;
 using PrilaDex.WebAPI.Host;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace FKDocuments.Tests
 {
@@ -40,8 +43,8 @@ namespace FKDocuments.Tests
             return id;
         }
 
-        /// <summary>An id no test has used, for rows keyed by id.</summary>
-        public static int NewId() => Interlocked.Increment(ref _lastId);
+        /// <summary>An id no test has used, for rows keyed by id (a year row keeps it taken for later runs).</summary>
+        public static int NewId() => NewYear();
 
         public static void Sql(string sql, params object[] args)
         {

@@ -92,3 +92,39 @@ CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_IsExistOfDocumentByOidAndYearO
 $$ SELECT coalesce((SELECT f.Oid FROM dbo.WS_FKFeatures f WHERE f.Kind = 0 AND f.Oid = $1 AND f.YearOid = $2 AND (NOT $3 OR f.BufferOnly)), -1) $$;
 CREATE OR REPLACE FUNCTION dbo.essp_WS_FKFeatures_IsExistOfDocumentRecordByOidAndYearOid(Oid int, YearOid int, BufferOnly boolean) RETURNS int LANGUAGE sql AS
 $$ SELECT coalesce((SELECT f.Oid FROM dbo.WS_FKFeatures f WHERE f.Kind = 1 AND f.Oid = $1 AND f.YearOid = $2 AND (NOT $3 OR f.BufferOnly)), -1) $$;
+
+-- Markers of documents (Kind 0) and of transactions (Kind 1)
+CREATE TABLE IF NOT EXISTS dbo.WS_FKMarkers (Oid int NOT NULL, Kind int NOT NULL, Name text, PRIMARY KEY (Oid, Kind));
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveMarkers() RETURNS TABLE (Oid int, Name text) LANGUAGE sql AS
+$$ SELECT m.Oid, m.Name FROM dbo.WS_FKMarkers m WHERE m.Kind = 0 ORDER BY m.Oid $$;
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveTransactionMarkers() RETURNS TABLE (Oid int, Name text) LANGUAGE sql AS
+$$ SELECT m.Oid, m.Name FROM dbo.WS_FKMarkers m WHERE m.Kind = 1 ORDER BY m.Oid $$;
+
+-- Paged list of all documents: page from 1, OrderBy 0 ascending, 1 descending (by year and id)
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrievePagedDocument(page int, "limit" int, orderby int)
+RETURNS SETOF dbo.WS_FKDocuments LANGUAGE sql AS
+$$ SELECT * FROM dbo.WS_FKDocuments d
+   ORDER BY CASE WHEN $3 = 1 THEN -d.YearOid ELSE d.YearOid END, CASE WHEN $3 = 1 THEN -d.Oid ELSE d.Oid END
+   OFFSET ($1 - 1) * $2 LIMIT $2 $$;
+
+-- Transactions (one row a transaction, Id = its document's id); TransactionVisibility: 0 all, 1 not settled, 2 settled
+CREATE TABLE IF NOT EXISTS dbo.WS_FKTransactions (Id int NOT NULL, YearId int NOT NULL, DocumentNumber text,
+  ValuePln numeric(18,2) NOT NULL DEFAULT 0, ValueCurrency numeric(18,2) NOT NULL DEFAULT 0, ContractorId int, SettlementId int NOT NULL,
+  SettlementDate date, PaymentDate date, SettlementValuePln numeric(18,2) NOT NULL DEFAULT 0,
+  SettlementValueCurrency numeric(18,2) NOT NULL DEFAULT 0, MarkerId text, SettlementLeftValueValuePln numeric(18,2) NOT NULL DEFAULT 0,
+  SettlementLeftValueValueCurrency numeric(18,2) NOT NULL DEFAULT 0, Currency text);
+
+CREATE OR REPLACE FUNCTION dbo.essp_WS_FKDocuments_RetrieveTransactions(documentnumber text, yearid int, contractor int, transactionissuedate timestamp, transactionvisibility int)
+RETURNS TABLE (Id int, DocumentNumber text, ValuePln numeric, ValueCurrency numeric, ContractorId int, ContractorCode text,
+  ContractorName text, ContractorNip text, SettlementId int, SettlementDate date, PaymentDate date, SettlementValuePln numeric,
+  SettlementValueCurrency numeric, MarkerId text, SettlementLeftValueValuePln numeric, SettlementLeftValueValueCurrency numeric, Currency text)
+LANGUAGE sql AS
+$$ SELECT t.Id, t.DocumentNumber, t.ValuePln, t.ValueCurrency, t.ContractorId, c.Code, c.Name, c.Nip, t.SettlementId, t.SettlementDate,
+     t.PaymentDate, t.SettlementValuePln, t.SettlementValueCurrency, t.MarkerId, t.SettlementLeftValueValuePln,
+     t.SettlementLeftValueValueCurrency, t.Currency
+   FROM dbo.WS_FKTransactions t LEFT JOIN dbo.WS_FKContractors c ON c.Position = t.ContractorId
+   WHERE t.YearId = $2 AND ($1 IS NULL OR t.DocumentNumber = $1) AND ($3 IS NULL OR t.ContractorId = $3)
+     AND ($4 IS NULL OR t.SettlementDate <= $4)
+     AND ($5 = 0 OR ($5 = 1 AND t.SettlementLeftValueValuePln <> 0) OR ($5 = 2 AND t.SettlementLeftValueValuePln = 0))
+   ORDER BY t.Id, t.SettlementDate, t.SettlementId $$;
