@@ -6,6 +6,7 @@ using System.Data;
 using System.Data.Common;
 using System.Data.SqlClient;
 using System.Linq;
+using System.Reflection;
 using Npgsql;
 using NpgsqlTypes;
 using PrilaDex.WebAPI.DAL.Interfaces;
@@ -84,33 +85,49 @@ namespace PrilaDex.WebAPI.DAL
 
         public int ExecuteSPInt(string procedureName, List<SqlParameter> parameters)
         {
-            return Convert.ToInt32(Procedure(procedureName, parameters).ExecuteScalar());
+            return Run(() => Convert.ToInt32(Procedure(procedureName, parameters).ExecuteScalar()));
         }
 
         public void ExecuteSP(string procedureName, List<SqlParameter> parameters)
         {
-            Procedure(procedureName, parameters).ExecuteNonQuery();
+            Run(() => Procedure(procedureName, parameters).ExecuteNonQuery());
         }
 
         public DataSet GetDataSet(string procedureName, string tableName, List<SqlParameter> parameters)
         {
-            return Fill(Procedure(procedureName, parameters), tableName);
+            return Run(() => Fill(Procedure(procedureName, parameters), tableName));
         }
 
         public DataSet GetDataSetCommand(string commandText, string tableName, List<SqlParameter> parameters)
         {
-            return Fill(Command(commandText, parameters), tableName);
+            return Run(() => Fill(Command(commandText, parameters), tableName));
         }
 
         public object ExecuteCommand(string commandText, List<SqlParameter> parameters)
         {
-            return Command(commandText, parameters).ExecuteScalar();
+            return Run(() => Command(commandText, parameters).ExecuteScalar());
         }
 
         public string ExecuteCommandString(string commandText, List<SqlParameter> parameters)
         {
             var result = ExecuteCommand(commandText, parameters);
             return result == null || result is DBNull ? null : Convert.ToString(result);
+        }
+
+        /// <summary>Errors the database raises come as SqlException, as from SQL Server (its constructor is not public).</summary>
+        private static T Run<T>(Func<T> run)
+        {
+            try
+            {
+                return run();
+            }
+            catch (PostgresException exception)
+            {
+                var constructor = typeof(SqlException).GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null,
+                    new[] { typeof(string), typeof(SqlErrorCollection), typeof(Exception), typeof(Guid) }, null);
+                throw (SqlException)constructor.Invoke(new object[]
+                    { exception.MessageText, Activator.CreateInstance(typeof(SqlErrorCollection), true), exception, Guid.Empty });
+            }
         }
 
         private NpgsqlCommand Procedure(string procedureName, List<SqlParameter> parameters)

@@ -48,7 +48,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
             {
                 throw new DocumentNotFoundException(documentId, yearId);
             }
-            if (info.DocumentSource != Interface.Enums.enumDocumentSource.Import)
+            if (info.DocumentSource != Interface.Enums.enumDocumentSource.Buffer)
             {
                 throw new RdfFkDocumentNotBufferException(info.DocumentName);
             }
