@@ -68,6 +68,7 @@ namespace PrilaDex.WebAPI.Host
             container.RegisterFactory<IMediator>(c => new Mediator(new UnityResolver(c)));
 
             var config = new HttpConfiguration { DependencyResolver = new UnityResolver(container) };
+            config.MessageHandlers.Add(new RequestScopeHandler());
             config.Services.Replace(typeof(IHttpControllerSelector), new ControllerSelector(config));
             config.MapHttpAttributeRoutes(new VersionedRouteProvider());
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
@@ -174,6 +175,22 @@ namespace PrilaDex.WebAPI.Host
 
             private static IEnumerable<T> Attribute<T>(object[] attributes, string typeName, string property) =>
                 attributes.Where(a => a.GetType().Name == typeName).Select(a => (T)a.GetType().GetProperty(property).GetValue(a));
+        }
+
+        /// <summary>Ends each request's scope (child container, its connection and transaction) when the answer is ready.</summary>
+        private class RequestScopeHandler : DelegatingHandler
+        {
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                try
+                {
+                    return await base.SendAsync(request, cancellationToken);
+                }
+                finally
+                {
+                    request.DisposeRequestResources();
+                }
+            }
         }
 
         /// <summary>Controllers, their services and MediatR's handlers come from Unity; one child container a request.</summary>
