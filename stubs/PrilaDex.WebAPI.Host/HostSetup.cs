@@ -69,6 +69,7 @@ namespace PrilaDex.WebAPI.Host
 
             var config = new HttpConfiguration { DependencyResolver = new UnityResolver(container) };
             config.Services.Replace(typeof(IHttpControllerSelector), new ControllerSelector(config));
+            config.MessageHandlers.Add(new RequestResourcesHandler());
             config.MapHttpAttributeRoutes(new VersionedRouteProvider());
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
             config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
@@ -131,6 +132,22 @@ namespace PrilaDex.WebAPI.Host
             finally
             {
                 context.Response.Close();
+            }
+        }
+
+        /// <summary>Disposes what a request registered (its dependency scope, so its connection), as a server host does.</summary>
+        private class RequestResourcesHandler : DelegatingHandler
+        {
+            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
+            {
+                try
+                {
+                    return await base.SendAsync(request, cancellationToken);
+                }
+                finally
+                {
+                    request.DisposeRequestResources();
+                }
             }
         }
 

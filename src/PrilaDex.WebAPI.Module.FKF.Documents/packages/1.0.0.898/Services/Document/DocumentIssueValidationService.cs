@@ -67,15 +67,15 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
             {
                 NotFound(nameof(documentIssue.TypeCode));
             }
-            if (documentTypeVM.Character != (enumFKDocumentCharacter.PZ) && documentTypeVM.Character != (enumFKDocumentCharacter.ZZ)
+            else if (documentTypeVM.Character != (enumFKDocumentCharacter.PZ) && documentTypeVM.Character != (enumFKDocumentCharacter.ZZ)
                 && documentTypeVM.Character != (enumFKDocumentCharacter.ZZWNT) && documentTypeVM.Character != (enumFKDocumentCharacter.ZK)
                 && documentIssue.IsSmeProcedure)
             {
                 CustomError(nameof(documentIssue.TypeCode),
                 "Dla dokumentu: '" + documentIssue.TypeCode + "', pole IsSmeProcedure nie może być zaznaczone.");
             }
-            if (documentTypeVM.Character == (enumFKDocumentCharacter.PZ) || documentTypeVM.Character == (enumFKDocumentCharacter.ZZ)
-                || documentTypeVM.Character == (enumFKDocumentCharacter.ZZWNT))
+            if (documentTypeVM?.Character == (enumFKDocumentCharacter.PZ) || documentTypeVM?.Character == (enumFKDocumentCharacter.ZZ)
+                || documentTypeVM?.Character == (enumFKDocumentCharacter.ZZWNT))
             {
                 if (documentIssue.IsSmeProcedure)
                 {
