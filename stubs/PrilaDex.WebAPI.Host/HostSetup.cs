@@ -70,7 +70,6 @@ namespace PrilaDex.WebAPI.Host
             var config = new HttpConfiguration { DependencyResolver = new UnityResolver(container) };
             config.MessageHandlers.Add(new RequestScopeHandler());
             config.Services.Replace(typeof(IHttpControllerSelector), new ControllerSelector(config));
-            config.MessageHandlers.Add(new RequestResourcesHandler());
             config.MapHttpAttributeRoutes(new VersionedRouteProvider());
             config.Routes.MapHttpRoute("DefaultApi", "api/{controller}/{id}", new { id = RouteParameter.Optional });
             config.IncludeErrorDetailPolicy = IncludeErrorDetailPolicy.Always;
@@ -133,22 +132,6 @@ namespace PrilaDex.WebAPI.Host
             finally
             {
                 context.Response.Close();
-            }
-        }
-
-        /// <summary>Disposes what a request registered (its dependency scope, so its connection), as a server host does.</summary>
-        private class RequestResourcesHandler : DelegatingHandler
-        {
-            protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-            {
-                try
-                {
-                    return await base.SendAsync(request, cancellationToken);
-                }
-                finally
-                {
-                    request.DisposeRequestResources();
-                }
             }
         }
 
