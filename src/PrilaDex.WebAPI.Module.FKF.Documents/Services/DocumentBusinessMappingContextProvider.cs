@@ -38,6 +38,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
       var year = _commonService.GetYear(documentIssue.IssueDate ?? DateTime.Now.Date);
       var documentTypeSettings = GetDocumentTypeSettings(documentIssue);
       ValidateDocumentTypeCharacter(documentIssue, character, documentTypeSettings, year);
+      if (!ModelState.IsValid) throw new Core.Exceptions.ModelStateIsInvalidException(ModelState);
       var accountingSchemeSettings = GetAccountingSchemeSettings(documentIssue, documentTypeSettings);
       var contractorPosition = GetContractorPosition(documentIssue);
       var verificationFeatureId = GetVerificationFeature(documentIssue, documentTypeSettings, year.Id);

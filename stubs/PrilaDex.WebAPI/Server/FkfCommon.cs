@@ -1,17 +1,21 @@
 // Stand-in for the FK common module PrilaDex.WebAPI.Module.FKF.Common (not available here; its DataAdapters are the module's): only what the module uses.
 using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Web.Http;
 using System.Web.Http.Filters;
 using PrilaDex.WebAPI.Core.Exceptions;
+using PrilaDex.WebAPI.DAL.Interfaces;
 using PrilaDex.WebAPI.Interface.FKF.Common.ViewModels;
 using PrilaDex.WebAPI.Module.FKF.Common.Exceptions;
 using PrilaDex.WebAPI.Module.FKF.Common.Interfaces;
 using PrilaDex.WebAPI.Module.FKF.Common.Interfaces.Mappers;
 using PrilaDex.WebAPI.Module.FKF.Common.Models;
+using Unity;
 
 namespace PrilaDex.WebAPI.Module.FKF.Common.Exceptions
 {
@@ -149,10 +153,22 @@ namespace PrilaDex.WebAPI.Module.FKF.Common.Services
 {
     public class CommonService : ICommonService
     {
-        /// <summary>Not wired to the FK database yet: answers that no year covers the date.</summary>
+        private readonly ISQLHelper _sqlHelper;
+
+        public CommonService([Dependency("FKF")] ISQLHelper sqlHelper)
+        {
+            _sqlHelper = sqlHelper;
+        }
+
+        /// <summary>The year whose DateFrom..DateTo covers the date; none: YearNotFoundException.</summary>
         public Year GetYear(DateTime issueDate)
         {
-            throw new YearNotFoundException(issueDate.Year);
+            var parameters = new List<SqlParameter> { new SqlParameter("@Date", SqlDbType.Date) { Value = issueDate.Date } };
+            using (var dataSet = _sqlHelper.GetDataSet("dbo.essp_WS_FKYears_RetrieveByDate", "A", parameters))
+            {
+                var row = dataSet.Tables["A"].Rows.Cast<DataRow>().FirstOrDefault();
+                return row == null ? throw new YearNotFoundException(issueDate.Year) : new Year { Id = Convert.ToInt32(row["Id"]) };
+            }
         }
     }
 }

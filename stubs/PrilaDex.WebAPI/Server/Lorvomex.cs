@@ -1,7 +1,12 @@
 // Stand-in for the Lorvomex server libraries (not available here; Lorvomex.WebApi.Infrastructure.DbContextFactory and the EF context are the module's): only what the module uses.
+using System;
 using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+using System.Linq;
 using AutoMapper;
 using Lorvomex.WebAPI.FK.Configurator.DataTransfer;
+using PrilaDex.WebAPI.DAL.Interfaces;
 using PrilaDex.WebAPI.Interface.Enums.FKConfigurator;
 using Unity;
 
@@ -42,10 +47,24 @@ namespace Lorvomex.WebAPI.FK.Configurator.Utils
     /// <summary>Reads the FK configurator's settings.</summary>
     public class Repository
     {
-        /// <summary>Not wired to the FK database yet: no additional dictionary is configured.</summary>
+        private readonly ISQLHelper _sqlHelper;
+
+        public Repository([Dependency("FKF")] ISQLHelper sqlHelper)
+        {
+            _sqlHelper = sqlHelper;
+        }
+
+        /// <summary>The additional dictionaries (#A01..#A20) configured in the FK settings, with their work modes.</summary>
         public List<AdditionalDictionaryElement> RetrieveAdditionalDictionaryElements()
         {
-            return new List<AdditionalDictionaryElement>();
+            using (var dataSet = _sqlHelper.GetDataSet("dbo.essp_WS_FkAdditionalDictionaryElements_RetrieveAll", "A", new List<SqlParameter>()))
+            {
+                return dataSet.Tables["A"].Rows.Cast<DataRow>().Select(row => new AdditionalDictionaryElement
+                {
+                    Code = (string)row["Code"],
+                    DictionaryWorkMode = (DictionaryWorkMode)Convert.ToInt32(row["DictionaryWorkMode"])
+                }).ToList();
+            }
         }
     }
 }

@@ -24,7 +24,7 @@ namespace PrilaDex.WebAPI.Interface.FKF.Documents.ViewModels.Issue.Business
         public decimal? CurrencyRate { get; set; }
         public int? Marker { get; set; }
         public bool SetTransactionMarker { get; set; }
-        public enumFKSplitPaymentType? SplitPaymentType { get; set; }
+        public enumFKSplitPaymentType SplitPaymentType { get; set; }
         public bool ForManualVerification { get; set; }
         public List<BusinessDocumentPositionIssue> Positions { get; set; }
         public List<BusinessDocumentCorrectionIssue> Corrections { get; set; }

@@ -89,7 +89,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                 verificatorId = documentFeatures?.FirstOrDefault(x => string.Equals(x.Name, documentTypeSettings.DocumentFeatureForVerification, StringComparison.InvariantCultureIgnoreCase))?.Oid;
             }
 
-            return this.SaveNew(this.businessDocumentMapper.Map(documentIssue, documentTypeViewModel.Character, accountingSchemeSettings, documentTypeSettings, contractorPosition, verificatorId, year.Id));
+            return this.SaveNew(this.businessDocumentMapper.Map(documentIssue, documentTypeViewModel?.Character ?? character, accountingSchemeSettings, documentTypeSettings, contractorPosition, verificatorId, year.Id));
         }
 
         private DocumentIdentifier SaveNew(DocumentIssue documentIssue)
