@@ -43,7 +43,7 @@ namespace FKDocuments.Tests
             return id;
         }
 
-        /// <summary>An id no test has used, for rows keyed by id (a year row keeps it taken for later runs).</summary>
+        /// <summary>An id no test has used, for rows keyed by id (a year row keeps it taken for later runs; 32767 stays unknown).</summary>
         public static int NewId() => NewYear();
 
         public static void Sql(string sql, params object[] args)

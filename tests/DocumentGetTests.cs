@@ -151,7 +151,7 @@ namespace FKDocuments.Tests
         public void UnknownYearOrDocumentAnswerNotFoundAndBadRequestAtGetV2()
         {
             var year = Api.NewYear();
-            var noYear = Api.NewId();
+            var noYear = 32767;
             var noDocument = Api.NewId();
             foreach (var y in new[] { noYear, year })
             {

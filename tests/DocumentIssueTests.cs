@@ -238,7 +238,7 @@ namespace FKDocuments.Tests
             var (year, contractor, bankAccount) = Setup();
             var otherContractor = Api.NewId();
             Api.Sql("INSERT INTO dbo.WS_FKContractors (Position, Code, Name) VALUES (@p0, @p1, 'Inny')", otherContractor, "K" + otherContractor);
-            int unknownYear = Api.NewId(), unknownContractor = Api.NewId();
+            int unknownYear = 32767, unknownContractor = Api.NewId();
 
             void NotFound(string method, string version, string job, object body, string message)
             {
