@@ -1,4 +1,4 @@
-// Stand-in for the FK common module PrilaDex.WebAPI.Module.FKF.Common (not available here; its DataAdapters are the module's): only what the module uses.
+// Stand-in for the FK common module PrilaDex.WebAPI.Module.FKF.Common (not available here; its DataAdapters are in ../Dal): only what the module uses.
 using System;
 using System.Collections.Generic;
 using System.Data;

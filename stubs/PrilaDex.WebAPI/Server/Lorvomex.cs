@@ -1,4 +1,4 @@
-// Stand-in for the Lorvomex server libraries (not available here; Lorvomex.WebApi.Infrastructure.DbContextFactory and the EF context are the module's): only what the module uses.
+// Stand-in for the Lorvomex server libraries (not available here; Lorvomex.WebApi.Infrastructure.DbContextFactory and the EF context are in ../Dal): only what the module uses.
 using System;
 using System.Collections.Generic;
 using System.Data;
