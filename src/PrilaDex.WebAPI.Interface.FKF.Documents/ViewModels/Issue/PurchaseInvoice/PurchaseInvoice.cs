@@ -50,36 +50,16 @@ namespace PrilaDex.WebAPI.Interface.FKF.Documents.ViewModels.Issue.PurchaseInvoi
         public List<DocumentRecordDimensionSplitIssue> DimensionSplits { get; set; }
     }
 
-    public class DocumentVatRegisterIssue
+    public class DocumentVatRegisterIssue : SaleInvoice.DocumentVatRegisterIssue
     {
-        public int DefinitionId { get; set; }
-        public enumVatRegisterTypeABCD Type { get; set; }
-        public DateTime? Period { get; set; }
-        public enumVatRegisterPeriodType PeriodType { get; set; }
-        public string VatRate { get; set; }
-        public decimal NetValuePLN { get; set; }
-        public decimal VatValuePLN { get; set; }
-        public decimal GrossValuePLN { get; set; }
-        public int Marker { get; set; }
-        public enumJPK_V7ProductGroup? JPK_V7ProductGroups { get; set; }
     }
 
-    public class DocumentTransactionIssue
+    public class DocumentTransactionIssue : SaleInvoice.DocumentTransactionIssue
     {
-        public decimal Value { get; set; }
-        public decimal ValuePLN { get; set; }
-        public enumTransactionInterestType InterestType { get; set; }
-        public decimal InterestRate { get; set; }
-        public bool Advance { get; set; }
-        public DateTime? MaturityDate { get; set; }
         public decimal RKP { get; set; }
     }
 
-    public class DocumentSettlementIssue
+    public class DocumentSettlementIssue : SaleInvoice.DocumentSettlementIssue
     {
-        public int? TransactionId { get; set; }
-        public string SettledDocument { get; set; }
-        public decimal Value { get; set; }
-        public decimal ValuePLN { get; set; }
     }
 }
