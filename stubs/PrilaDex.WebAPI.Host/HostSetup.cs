@@ -1,6 +1,7 @@
 // Stand-in for the PrilaDex WebAPI server's start-up (not available here): builds the Unity container with what the
-// server hands every module, loads the FK documents module through ApiModuleDescription.Configure(), sets up Web API
-// with the versioned routes api/v{version}/{ControllerName}/{template}, and serves it through HttpListener.
+// server hands every module, asks the FK documents module for its licence (GetLicence()) and only when it answers yes
+// loads it through ApiModuleDescription.Configure(), sets up Web API with the versioned routes
+// api/v{version}/{ControllerName}/{template}, and serves it through HttpListener.
 // The tests use Configure() too, so they run the module as the program joins it.
 using System;
 using System.Collections.Generic;
@@ -61,7 +62,12 @@ namespace PrilaDex.WebAPI.Host
             container.RegisterType<ICommonService, CommonService>();
             container.RegisterType<IMarkerMapper, MarkerMapper>();
 
-            new ApiModuleDescription(container).Configure();
+            var module = new ApiModuleDescription(container);
+            if (!module.GetLicence())
+            {
+                throw new InvalidOperationException("The module \"" + module.ModuleName + "\" has no licence: it is not loaded.");
+            }
+            module.Configure();
 
             container.RegisterFactory<IMapper>(c => new MapperConfiguration(cfg => cfg.AddProfiles(c.ResolveAll<Profile>())).CreateMapper(),
                 new SingletonLifetimeManager());

@@ -238,6 +238,8 @@ namespace PrilaDex.WebAPI.Core.Interfaces
         Version ModuleVersion { get; }
 
         void Configure();
+
+        bool GetLicence();
     }
 }
 
