@@ -119,7 +119,10 @@ namespace FKDocuments.Tests
         public void SaleInvoiceAndCorrectionThroughTheServiceFollowTheScheme()
         {
             var sale = Sale(3);
-            var response = Api.Send("POST", $"api/v2025.1/{Route}/NewSaleInvoice", sale.Invoice());
+            var body = sale.Invoice();
+            body["DocumentType"] = null;
+            body["DocumentTypeFeature"] = sale.Feature;
+            var response = Api.Send("POST", $"api/v2025.1/{Route}/NewSaleInvoice", body);
             var invoice = Created(response, sale);
             Assert.EndsWith($"/api/FKDocuments/{(int)invoice["Id"]}?action=Get&yearId={sale.Year}", response.Headers.Location.ToString());
             Assert.Equal($"201-{sale.Contractor} Wn 177.00; 700-1 Ma 100.00; 700-2 Ma 50.00; 221 Ma 27.00", Records(invoice));
@@ -127,7 +130,7 @@ namespace FKDocuments.Tests
             Assert.Equal("5 23 100.00; 5 8 50.00", VatRegisters(invoice));
 
             var correction = Sale(12);
-            var body = correction.Invoice(-0.1m);
+            body = correction.Invoice(-0.1m);
             body["DocumentTypeFeature"] = correction.Feature;
             var document = Created("2026.1", "NewSaleInvoiceCorrection", body, correction);
             Assert.Equal($"201-{correction.Contractor} Wn -17.70; 700-1 Ma -10.00; 700-2 Ma -5.00; 221 Ma -2.70", Records(document));
@@ -228,7 +231,7 @@ namespace FKDocuments.Tests
             Assert.Equal(404, Post(version, "NewSaleInvoice", body));
             Dictionary("W" + sale.Id, 102, null, "DIM" + sale.Id);
             Assert.Equal(404, Post(version, "NewSaleInvoice", body));
-            Api.Sql("INSERT INTO dbo.WS_FkDimensions (Code, Index) VALUES (@p0, 1)", "DIM" + sale.Id);
+            Api.Sql("INSERT INTO dbo.WS_FkDimensions (Code, \"Index\") VALUES (@p0, 1)", "DIM" + sale.Id);
             var document = Created(version, "NewSaleInvoice", body, sale);
             Assert.Equal($"201-{sale.Contractor} Wn 177.00; 700-4 Ma 150.00; 221 Ma 27.00", Records(document));
 
@@ -237,6 +240,8 @@ namespace FKDocuments.Tests
             AdditionalDictionary("#A01", 2);
             sale.Set("700-#A01-#A02");
             body["Positions"][0]["Account01"] = body["Positions"][1]["Account01"] = "1-2-3-4-5";
+            Assert.Equal(409, Post(version, "NewSaleInvoice", body));
+            sale.Set("700-#X");
             Assert.Equal(409, Post(version, "NewSaleInvoice", body));
         }
 

@@ -26,7 +26,7 @@ CREATE TABLE IF NOT EXISTS dbo.WS_FkDocumentTypeVatRegistries (Oid serial PRIMAR
 CREATE TABLE IF NOT EXISTS dbo.WS_FkDictionaryElements (Code text NOT NULL, Type int NOT NULL, Position int, Dimension text,
   PRIMARY KEY (Code, Type));
 
-CREATE TABLE IF NOT EXISTS dbo.WS_FkDimensions (Code text NOT NULL, Index int NOT NULL, PRIMARY KEY (Code, Index));
+CREATE TABLE IF NOT EXISTS dbo.WS_FkDimensions (Code text NOT NULL, "Index" int NOT NULL, PRIMARY KEY (Code, "Index"));
 
 -- Code: #A01..#A20; DictionaryWorkMode: 1 mapped, 2 central, 3 global, 4 declared
 CREATE TABLE IF NOT EXISTS dbo.WS_FkAdditionalDictionaryElements (Code text PRIMARY KEY, DictionaryWorkMode int NOT NULL);

@@ -30,6 +30,6 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.SQL
             "SELECT Dimension FROM dbo.WS_FkDictionaryElements WHERE Code = @Code AND Type = @Type";
 
         internal const string FkDimensions_IsExistsByCodeAndIndex =
-            "SELECT EXISTS (SELECT 1 FROM dbo.WS_FkDimensions WHERE Code = @Code AND Index = @Index)";
+            "SELECT CASE WHEN EXISTS (SELECT 1 FROM dbo.WS_FkDimensions WHERE Code = @Code AND \"Index\" = @Index) THEN 1 ELSE 0 END";
     }
 }

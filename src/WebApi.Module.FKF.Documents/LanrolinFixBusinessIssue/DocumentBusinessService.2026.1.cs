@@ -74,7 +74,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.LanrolinFixBusinessIssue
             else if (documentTypeModel.Character != character)
                 this.CustomError("DocumentType", $"Niewspierany charakter typu dokumentu");
 
-            var accountingSchemeSettings = GetAccountingSchemeSettings(documentIssue);
+            var accountingSchemeSettings = GetAccountingSchemeSettings(documentIssue, documentType);
             var contractorPosition = this.GetContractorPosition(documentIssue);
             if (documentIssue.ForManualVerification)
             {
@@ -349,9 +349,9 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.LanrolinFixBusinessIssue
             return true;
         }
 
-        BusinessObjectAccountingSchemeModel GetAccountingSchemeSettings(BusinessDocumentIssue documentIssue)
+        BusinessObjectAccountingSchemeModel GetAccountingSchemeSettings(BusinessDocumentIssue documentIssue, string documentType)
         {
-            string schemeCode = string.IsNullOrWhiteSpace(documentIssue.AccountingScheme) ? documentIssue.DocumentType : documentIssue.AccountingScheme;
+            string schemeCode = string.IsNullOrWhiteSpace(documentIssue.AccountingScheme) ? documentType : documentIssue.AccountingScheme;
 
             var accSchemeSets = this.fkSettingsDataAdapter.Value.GetAccountingScheme(schemeCode);
 

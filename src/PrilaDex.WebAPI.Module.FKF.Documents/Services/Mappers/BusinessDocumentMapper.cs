@@ -603,6 +603,8 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
                 {
                     if (result.Split('-').Length > 6)
                         throw new RecordAnalyticsExceededException($"Rozwinięcie konta {result} przekracza maksymalny poziom analityki [5].");
+                    if (result == account)
+                        throw new RecordAnalyticsExceededException($"Rozwinięcie konta {result} zawiera nieznany hash.");
                     result = ReplaceAccountHashes(result, issue, issuePosition);
                 }
             }

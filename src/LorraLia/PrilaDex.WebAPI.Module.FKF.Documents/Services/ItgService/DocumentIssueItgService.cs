@@ -362,7 +362,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.ItgService
 
 				FillRecordBasicData(records, recIssue);
 
-				records["numerDok"] = docIssue.DocumentNumber.SafeNull();
+				records["numerDok"] = (recIssue.DocumentNumber ?? docIssue.DocumentNumber).SafeNull();
 
 				if (recIssue.Transactions != null)
 				{

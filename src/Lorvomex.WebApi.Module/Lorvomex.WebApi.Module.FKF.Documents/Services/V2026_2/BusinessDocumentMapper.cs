@@ -849,6 +849,11 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
                     throw new RecordAnalyticsExceededException("Rozwinięcie konta " + toReturn + " przekracza maksymalny poziom analityki [5].");
                 }
 
+                if (toReturn == account)
+                {
+                    throw new RecordAnalyticsExceededException("Rozwinięcie konta " + toReturn + " zawiera nieznany hash.");
+                }
+
                 toReturn = ReplaceAccountHashes(toReturn, issue, issuePosition);
             }
         }

@@ -80,7 +80,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                 CustomError("DocumentType", "Niewspierany charakter typu dokumentu");
             }
 
-            var accountingSchemeSettings = GetAccountingSchemeSettings(documentIssue);
+            var accountingSchemeSettings = GetAccountingSchemeSettings(documentIssue, documentType);
             var contractorPosition = GetContractorPosition(documentIssue);
 
             if (documentIssue.ForManualVerification)
@@ -376,9 +376,9 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
             return true;
         }
 
-        private BusinessObjectAccountingSchemeModel GetAccountingSchemeSettings(BusinessDocumentIssue documentIssue)
+        private BusinessObjectAccountingSchemeModel GetAccountingSchemeSettings(BusinessDocumentIssue documentIssue, string documentType)
         {
-            var name = string.IsNullOrWhiteSpace(documentIssue.AccountingScheme) ? documentIssue.DocumentType : documentIssue.AccountingScheme;
+            var name = string.IsNullOrWhiteSpace(documentIssue.AccountingScheme) ? documentType : documentIssue.AccountingScheme;
             var schemes = fkSettingsDataAdapter.Value.GetAccountingScheme(name);
             if (schemes.Count == 1)
             {
