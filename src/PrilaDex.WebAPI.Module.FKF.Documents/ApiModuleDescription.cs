@@ -67,7 +67,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents
             _unityContainer.RegisterType<Interfaces.IDocumentBusinessMappingContextProvider, Services.DocumentBusinessMappingContextProvider>();
 
             _unityContainer.RegisterAutoMapperProfile<Documents.Profiles.V2026_1.DocumentV2Profile>();
-            _unityContainer.RegisterAutoMapperProfile<Profiles.DocumentIssueIorecProfile>();
+            _unityContainer.RegisterAutoMapperProfile<Profiles.DocumentIssueBusinessModelProfile>();
             _unityContainer.RegisterAutoMapperProfile<Profiles.DocumentTypeProfile>();
             _unityContainer.RegisterAutoMapperProfile<Profiles.DocumentProfile>();
 

@@ -6,9 +6,9 @@ using PrilaDex.WebAPI.Module.FKF.Documents.BusinessModels;
 
 namespace PrilaDex.WebAPI.Module.FKF.Documents.Profiles
 {
-    public class DocumentIssueIorecProfile : AutoMapper.Profile
+    public class DocumentIssueBusinessModelProfile : AutoMapper.Profile
     {
-        public DocumentIssueIorecProfile()
+        public DocumentIssueBusinessModelProfile()
         {
             CreateMap<CustomDocumentIssueV2026_1Request, DocumentIssueBusinessModel>();
             CreateMap<SaleDocumentIssueV2026_1Request, DocumentIssueBusinessModel>()
