@@ -25,8 +25,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.DataAdapters
         {
             var parameters = new List<SqlParameter>();
             var procedureFullName = ClassDefinition.Schema + ".essp_" + ClassDefinition.TableName + "_RetrieveAll";
-            var formCategoryList = GetList<DocumentListElementModel>(procedureFullName, parameters);
-            return formCategoryList;
+            return GetList<DocumentListElementModel>(procedureFullName, parameters);
         }
 
         public List<DocumentListElementModel> GetListElemsByYearOidAndSourceWithinDateRange(int yearOid, enumDocumentSource source, DateTime dateFrom, DateTime dateTo)
@@ -37,8 +36,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.DataAdapters
             parameters.Add(new SqlParameter("@DateFrom", SqlDbType.Date) { Value = dateFrom.Date });
             parameters.Add(new SqlParameter("@DateTo", SqlDbType.Date) { Value = dateTo.Date });
             var procedureFullName = ClassDefinition.Schema + ".essp_" + ClassDefinition.TableName + "_RetrieveAllByYearOidAndSourceWithinDateRange";
-            var formCategoryList = GetList<DocumentListElementModel>(procedureFullName, parameters);
-            return formCategoryList;
+            return GetList<DocumentListElementModel>(procedureFullName, parameters);
         }
 
         public List<DocumentListElementModel> GetListElemsByYearOidAndSourceAndContractorPositionWithinDateRange(
@@ -55,8 +53,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.DataAdapters
             parameters.Add(new SqlParameter("@DateFrom", SqlDbType.Date) { Value = dateFrom.Date });
             parameters.Add(new SqlParameter("@DateTo", SqlDbType.Date) { Value = dateTo.Date });
             var procedureFullName = ClassDefinition.Schema + ".essp_" + ClassDefinition.TableName + "_RetrieveAllByYearOidAndSourceAndContractorPositionWithinDateRange";
-            var formCategoryList = GetList<DocumentListElementModel>(procedureFullName, parameters);
-            return formCategoryList;
+            return GetList<DocumentListElementModel>(procedureFullName, parameters);
         }
 
         public int GetCountByYearOidAndSourceAndDocumentNumber(int yearOid, int source, string documentNumber)
@@ -76,8 +73,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.DataAdapters
         {
             var parameters = new List<SqlParameter>();
             var procedureFullName = ClassDefinition.Schema + ".essp_" + ClassDefinition.TableName + "_RetrieveMarkers";
-            var formCategoryList = GetList<MarkerModel>(procedureFullName, parameters);
-            return formCategoryList;
+            return GetList<MarkerModel>(procedureFullName, parameters);
         }
 
 
@@ -86,8 +82,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.DataAdapters
         {
             var parameters = new List<SqlParameter>();
             var procedureFullName = ClassDefinition.Schema + ".essp_" + ClassDefinition.TableName + "_RetrieveTransactionMarkers";
-            var formCategoryList = GetList<MarkerModel>(procedureFullName, parameters);
-            return formCategoryList;
+            return GetList<MarkerModel>(procedureFullName, parameters);
         }
 
         public List<DocumentRelationModel> GetDocumentRelations(int documentOid, int yearOid)

@@ -19,19 +19,19 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Repositories
     public class DocumentRdfRepostiory
     {
         private readonly ISQLHelper sqlHelper;
-        private readonly CurrentUserService commonUserFactory;
+        private readonly CurrentUserService currentUserService;
         private readonly DocumentRdfDataAdapter documentRdfDataAdapter;
         private readonly IConnectionContainer connectionContainer;
         private readonly ISessionFactory sessionFactory;
 
         public DocumentRdfRepostiory([Dependency("FKF")] ISQLHelper sqlHelper,
-            CurrentUserService commonUserFactory,
+            CurrentUserService currentUserService,
             DocumentRdfDataAdapter documentRdfDataAdapter,
             IConnectionContainer connectionContainer,
             ISessionFactory sessionFactory)
         {
             this.sqlHelper = sqlHelper;
-            this.commonUserFactory = commonUserFactory;
+            this.currentUserService = currentUserService;
             this.documentRdfDataAdapter = documentRdfDataAdapter;
             this.connectionContainer = connectionContainer;
             this.sessionFactory = sessionFactory;
@@ -42,7 +42,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Repositories
             var sqlParameters = new List<SqlParameter>
             {
                 new SqlParameter("@DocumentId", SqlDbType.Int) { Value = model.Oid },
-                new SqlParameter("@UserId", SqlDbType.Int) { Value = commonUserFactory.GetCurrentUserId() },
+                new SqlParameter("@UserId", SqlDbType.Int) { Value = currentUserService.GetCurrentUserId() },
                 new SqlParameter("@ClientName", SqlDbType.NVarChar) { Value = GetSessionClientName() },
                 new SqlParameter("@FkDocumentGuid", SqlDbType.UniqueIdentifier) { Value = model.UID },
                 new SqlParameter("@FkDocumentName", SqlDbType.NVarChar) { Value = model.DocumentName ?? string.Empty },
@@ -51,9 +51,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Repositories
                 new SqlParameter("@FkDocumentCharacter", SqlDbType.NVarChar) { Value = model.DocumentCharacter }
             };
 
-            int anoRdfId = sqlHelper.ExecuteSPInt("dbo.essp_WS_FKDocumentRdf_AddNew", sqlParameters);
-
-            return anoRdfId;
+            return sqlHelper.ExecuteSPInt("dbo.essp_WS_FKDocumentRdf_AddNew", sqlParameters);
         }
 
         public void AddNewLink(FkDocumentInformationModel documentInfo, RdfDocumentLink rdf)
@@ -137,7 +135,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Repositories
                 new SqlParameter("@Content", SqlDbType.VarBinary) { Value = content },
                 new SqlParameter("@CRC", SqlDbType.NVarChar) { Value = CalculateCrcHexString(content) },
                 new SqlParameter("@LinkDescription", SqlDbType.NVarChar) { Value = rdf.Description },
-                new SqlParameter("@UserId", SqlDbType.Int) { Value = commonUserFactory.GetCurrentUserId() },
+                new SqlParameter("@UserId", SqlDbType.Int) { Value = currentUserService.GetCurrentUserId() },
                 new SqlParameter("@ClientName", SqlDbType.NVarChar) { Value = GetSessionClientName() }
             };
 
@@ -222,7 +220,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Repositories
                 new SqlParameter("@CRC", SqlDbType.NVarChar) { Value = CalculateCrcHexString(content) },
                 new SqlParameter("@FileName", SqlDbType.NVarChar) { Value = rdf.FileName },
                 new SqlParameter("@AttachmentDescription", SqlDbType.NVarChar) { Value = rdf.Description },
-                new SqlParameter("@UserId", SqlDbType.Int) { Value = commonUserFactory.GetCurrentUserId() },
+                new SqlParameter("@UserId", SqlDbType.Int) { Value = currentUserService.GetCurrentUserId() },
                 new SqlParameter("@ClientName", SqlDbType.NVarChar) { Value = GetSessionClientName() }
             };
 

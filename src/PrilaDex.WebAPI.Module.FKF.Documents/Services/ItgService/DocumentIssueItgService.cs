@@ -512,11 +512,11 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.ItgService
 		/// <param name="recIssue">Dane zapisu.</param>
 		private void FillRecordFeatures(CPCecha feature, DocumentRecordIssue recIssue)
 		{
-			foreach (var recId in recIssue.Features)
+			foreach (var featureType in recIssue.Features)
 			{
 				feature.Insert();
 				feature["rodzaj"] = 1;
-				feature["typ"] = recId;
+				feature["typ"] = featureType;
 			}
 		}
 
@@ -533,9 +533,9 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.ItgService
 
 				dimension["kwota"] = dimensionIssue.SplitValue.ToString(); // Kwota zapisu
 
-				foreach (var records in dimensionIssue.Dimensions)
+				foreach (var dimensionValue in dimensionIssue.Dimensions)
 				{
-					dimension[$"WYMIAR{records.Index}"] = records.Value; // Wartość wymiaru
+					dimension[$"WYMIAR{dimensionValue.Index}"] = dimensionValue.Value; // Wartość wymiaru
 				}
 			}
 		}
@@ -548,7 +548,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.ItgService
 		private void FillCurrencyVatRegistry(CPPozycjaVAT position, DocumentVatRegisterCurrencyIssue regIssue)
 		{
 			position.MoveKursVAT();
-			SetValue(x => position["TypExt"] = x, "1");
+			SetValue(x => position["TypExt"] = x, ((int)enumCurrencyRateTypeVAT.VAT).ToString());
 			SetValue(x => position["Nazwa"] = x, regIssue.Currency);
 			SetValue(x => position["Wartosc"] = x, regIssue.CurrencyRate?.ToString());
 			SetValue<DateTime>(x => position["Data"] = x, regIssue.CurrencyRateTableDate != null ? regIssue.CurrencyRateTableDate.GetValueOrDefault().Date : (DateTime? )null);
@@ -563,7 +563,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.ItgService
 		private void FillCurrencyCitPitRegistry(CPPozycjaVAT position, DocumentVatRegisterCurrencyIssue regIssue)
 		{
 			position.MoveKursCITPIT();
-			SetValue(x => position["TypExt"] = x, "2");
+			SetValue(x => position["TypExt"] = x, ((int)enumCurrencyRateTypeVAT.CIT_PIT).ToString());
 			SetValue(x => position["Nazwa"] = x, regIssue.Currency);
 			SetValue(x => position["Wartosc"] = x, regIssue.CurrencyRate?.ToString());
 			SetValue<DateTime>(x => position["Data"] = x, regIssue.CurrencyRateTableDate != null ? regIssue.CurrencyRateTableDate.GetValueOrDefault().Date : (DateTime? )null);

@@ -122,7 +122,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
 
                 foreach (var item in ((string)model["JPK_V7"]).Split(','))
                 {
-                    if (Enum.TryParse((string)item.Trim(' '), out enumJPK_V7DocumentAttribute valueJPK_V7))
+                    if (Enum.TryParse(item.Trim(' '), out enumJPK_V7DocumentAttribute valueJPK_V7))
                     {
                         result.JPK_V7Attributes |= valueJPK_V7;
                     }
