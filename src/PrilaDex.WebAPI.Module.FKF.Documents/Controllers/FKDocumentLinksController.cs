@@ -76,28 +76,28 @@ public class FKDocumentLinksController : AdvancedApiController, IFKDocumentLinks
             logService.Error($"{Request.RequestUri}{Environment.NewLine}{e}");
             return BadRequest($"Błąd wykonania procedury SQL: {e.Message}");
         }
-        catch (RdfUrlLinkInvalidException i)
+        catch (RdfUrlLinkInvalidException e)
         {
             messageBus.SendMessage(enumMessageType.Informational,
-                $"{Request.RequestUri}{Environment.NewLine}{i.Message}");
-            return BadRequest(i.Message);
+                $"{Request.RequestUri}{Environment.NewLine}{e.Message}");
+            return BadRequest(e.Message);
         }
-        catch (RdfFkDocumentNotBufferException j)
+        catch (RdfFkDocumentNotBufferException e)
         {
             messageBus.SendMessage(enumMessageType.Informational,
-                $"{Request.RequestUri}{Environment.NewLine}{j.Message}");
-            return BadRequest(j.Message);
+                $"{Request.RequestUri}{Environment.NewLine}{e.Message}");
+            return BadRequest(e.Message);
         }
-        catch (DocumentNotFoundException n)
+        catch (DocumentNotFoundException e)
         {
             messageBus.SendMessage(enumMessageType.Informational,
-                $"{Request.RequestUri}{Environment.NewLine}{n.Message}");
-            return NotFound(n.Message);
+                $"{Request.RequestUri}{Environment.NewLine}{e.Message}");
+            return NotFound(e.Message);
         }
-        catch (ModelStateIsInvalidException s)
+        catch (ModelStateIsInvalidException e)
         {
-            logService.Error($"{Request.RequestUri}{Environment.NewLine}{ToString(s.ModelState)}");
-            return BadRequest(s.Message, s.ModelState);
+            logService.Error($"{Request.RequestUri}{Environment.NewLine}{ToString(e.ModelState)}");
+            return BadRequest(e.Message, e.ModelState);
         }
     }
 
@@ -134,28 +134,28 @@ public class FKDocumentLinksController : AdvancedApiController, IFKDocumentLinks
             logService.Error($"{Request.RequestUri}{Environment.NewLine}{e}");
             return BadRequest($"Błąd wykonania procedury SQL: {e.Message}");
         }
-        catch (RdfUrlLinkInvalidException i)
+        catch (RdfUrlLinkInvalidException e)
         {
             messageBus.SendMessage(enumMessageType.Informational,
-                $"{Request.RequestUri}{Environment.NewLine}{i.Message}");
-            return BadRequest(i.Message);
+                $"{Request.RequestUri}{Environment.NewLine}{e.Message}");
+            return BadRequest(e.Message);
         }
-        catch (RdfFkDocumentNotBufferException j)
+        catch (RdfFkDocumentNotBufferException e)
         {
             messageBus.SendMessage(enumMessageType.Informational,
-                $"{Request.RequestUri}{Environment.NewLine}{j.Message}");
-            return BadRequest(j.Message);
+                $"{Request.RequestUri}{Environment.NewLine}{e.Message}");
+            return BadRequest(e.Message);
         }
-        catch (DocumentNotFoundException n)
+        catch (DocumentNotFoundException e)
         {
             messageBus.SendMessage(enumMessageType.Informational,
-                $"{Request.RequestUri}{Environment.NewLine}{n.Message}");
-            return NotFound(n.Message);
+                $"{Request.RequestUri}{Environment.NewLine}{e.Message}");
+            return NotFound(e.Message);
         }
-        catch (ModelStateIsInvalidException s)
+        catch (ModelStateIsInvalidException e)
         {
-            logService.Error($"{Request.RequestUri}{Environment.NewLine}{ToString(s.ModelState)}");
-            return BadRequest(s.Message, s.ModelState);
+            logService.Error($"{Request.RequestUri}{Environment.NewLine}{ToString(e.ModelState)}");
+            return BadRequest(e.Message, e.ModelState);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Controllers
     [ExceptionLogHandling]
     [ApiVersion(2025.1)]
     [ApiVersion(2025.2)]
-    [ApiVersion(2026d)]
+    [ApiVersion(2026.0)]
     [ControllerName("FKDocuments")]
     public class FKDocumentsController : AdvancedApiController, IFKDocumentsController
     {
@@ -78,9 +78,9 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Controllers
             try
             {
                 var documentIdentifier = new DocumentIdentifier(id, yearId);
-                var documents = _documentService.GetDocument(documentIdentifier);
+                var document = _documentService.GetDocument(documentIdentifier);
 
-                return Ok(documents);
+                return Ok(document);
             }
             catch (DocumentNotFoundException exception)
             {
