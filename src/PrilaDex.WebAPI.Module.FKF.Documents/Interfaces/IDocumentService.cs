@@ -161,6 +161,6 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Interfaces
         Page<DocumentListElement> GetPagedDocument(int page, int limitPerPage,
             enumOrderByType orderByType);
 		
-        List<TransactionDocument> GetDocumentTransactions(FilterDocumentTransactions filterDocumentSettlements);
+        List<TransactionDocument> GetDocumentTransactions(FilterDocumentTransactions filterDocumentTransactions);
     }
 }

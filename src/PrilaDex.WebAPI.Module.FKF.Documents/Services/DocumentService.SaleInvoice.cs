@@ -39,17 +39,17 @@ public partial class DocumentService
         int id = -1, nErr = -1;
         List<DocumentMessage> _messages = new();
 
-        var record = documentIssue.Records.Cast<IDocumentRecordIssue>().ToList();
-        validatePredefined(documentIssue, record, new enumFKDocumentCharacter[] { enumFKDocumentCharacter.VAT_Sale, enumFKDocumentCharacter.VAT_MarginSale });
+        var records = documentIssue.Records.Cast<IDocumentRecordIssue>().ToList();
+        validatePredefined(documentIssue, records, new enumFKDocumentCharacter[] { enumFKDocumentCharacter.VAT_Sale, enumFKDocumentCharacter.VAT_MarginSale });
 
         for (int i = 0; i < documentIssue.Records.Count; i++)
         {
-            var _record = documentIssue.Records[i];
-            if (_record.DimensionSplits is not null)
+            var record = documentIssue.Records[i];
+            if (record.DimensionSplits is not null)
             {
-                if (_record.DimensionSplits.Sum(x => x.SplitValue) != _record.ValuePLN)
+                if (record.DimensionSplits.Sum(x => x.SplitValue) != record.ValuePLN)
                 {
-                    CustomError(FullKey(new[] { $"Records[{i}]", nameof(_record.DimensionSplits) }), @"Suma pól SplitValue musi się równać wartości pola ValuePLN.");
+                    CustomError(FullKey(new[] { $"Records[{i}]", nameof(record.DimensionSplits) }), @"Suma pól SplitValue musi się równać wartości pola ValuePLN.");
                 }
             }
         }

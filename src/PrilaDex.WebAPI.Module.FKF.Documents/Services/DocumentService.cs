@@ -223,8 +223,8 @@ public partial class DocumentService : FKValidationService, IDocumentService
         int id = -1, nErr = -1;
         List<DocumentMessage> _messages = new();
 
-        var record = documentIssue.Records.Cast<IDocumentRecordIssue>().ToList();
-        validatePredefined(documentIssue, record, new enumFKDocumentCharacter[] { enumFKDocumentCharacter.Normal });
+        var records = documentIssue.Records.Cast<IDocumentRecordIssue>().ToList();
+        validatePredefined(documentIssue, records, new enumFKDocumentCharacter[] { enumFKDocumentCharacter.Normal });
         if (!ModelState.IsValid)
         {
             throw new ModelStateIsInvalidException(ModelState);
@@ -502,17 +502,17 @@ public partial class DocumentService : FKValidationService, IDocumentService
         int id = -1, nErr = -1;
         List<DocumentMessage> _messages = new();
 
-        var record = documentIssue.Records.Cast<IDocumentRecordIssue>().ToList();
-        validatePredefined(documentIssue, record, new enumFKDocumentCharacter[] { enumFKDocumentCharacter.VAT_Purchase, enumFKDocumentCharacter.VAT_MarginPurchase });
+        var records = documentIssue.Records.Cast<IDocumentRecordIssue>().ToList();
+        validatePredefined(documentIssue, records, new enumFKDocumentCharacter[] { enumFKDocumentCharacter.VAT_Purchase, enumFKDocumentCharacter.VAT_MarginPurchase });
 
         for (int i = 0; i < documentIssue.Records.Count; i++)
         {
-            var _record = documentIssue.Records[i];
-            if (_record.DimensionSplits is not null)
+            var record = documentIssue.Records[i];
+            if (record.DimensionSplits is not null)
             {
-                if (_record.DimensionSplits.Sum(x => x.SplitValue) != _record.ValuePLN)
+                if (record.DimensionSplits.Sum(x => x.SplitValue) != record.ValuePLN)
                 {
-                    CustomError(FullKey(new[] { $"Records[{i}]", nameof(_record.DimensionSplits) }), @"Suma pól SplitValue musi się równać wartości pola ValuePLN.");
+                    CustomError(FullKey(new[] { $"Records[{i}]", nameof(record.DimensionSplits) }), @"Suma pól SplitValue musi się równać wartości pola ValuePLN.");
                 }
             }
         }
@@ -951,7 +951,7 @@ public partial class DocumentService : FKValidationService, IDocumentService
         {
             CDocErrors fkMessageQueue = null;
             List<IDisposable> iDisposables = new();
-            List<IDisposable> iDisposables2 = new();
+            List<IDisposable> vatPositionDisposables = new();
             CPDokument dokument = null;
             CPCecha cecha = null;
             CPZapis zapis = null;
@@ -1096,36 +1096,36 @@ public partial class DocumentService : FKValidationService, IDocumentService
                     //Rozliczenia
                     if (record.Settlements != null)
                     {
-                        var rozliczenie2 = zapis.Rozliczenie;
+                        var zapisRozliczenie = zapis.Rozliczenie;
                         foreach (var settlement in record.Settlements)
                         {
-                            rozliczenie2.Insert();
-                            SetValue(x => rozliczenie2["transakcja"] = x, settlement.TransactionId);
-                            SetValue(x => rozliczenie2["kurs"] = x, settlement.CurrencyRate?.ToString());
-                            SetValue(x => rozliczenie2["waluta"] = x, settlement.Currency);
-                            SetValue(x => rozliczenie2["kwota"] = x, settlement.ValuePLN?.ToString());
-                            SetValue(x => rozliczenie2["kwota_w"] = x, settlement.Value?.ToString());
-                            SetValue(x => rozliczenie2["kursWO"] = x, settlement.CurrencyRateForeign?.ToString());
-                            SetValue(x => rozliczenie2["walutaObca"] = x, settlement.CurrencyForeign);
-                            SetValue(x => rozliczenie2["rozliczonoWO"] = x, settlement.ValueForeign?.ToString());
-                            SetValue(x => rozliczenie2["dokRozliczany"] = x, settlement.SettledDocument);
+                            zapisRozliczenie.Insert();
+                            SetValue(x => zapisRozliczenie["transakcja"] = x, settlement.TransactionId);
+                            SetValue(x => zapisRozliczenie["kurs"] = x, settlement.CurrencyRate?.ToString());
+                            SetValue(x => zapisRozliczenie["waluta"] = x, settlement.Currency);
+                            SetValue(x => zapisRozliczenie["kwota"] = x, settlement.ValuePLN?.ToString());
+                            SetValue(x => zapisRozliczenie["kwota_w"] = x, settlement.Value?.ToString());
+                            SetValue(x => zapisRozliczenie["kursWO"] = x, settlement.CurrencyRateForeign?.ToString());
+                            SetValue(x => zapisRozliczenie["walutaObca"] = x, settlement.CurrencyForeign);
+                            SetValue(x => zapisRozliczenie["rozliczonoWO"] = x, settlement.ValueForeign?.ToString());
+                            SetValue(x => zapisRozliczenie["dokRozliczany"] = x, settlement.SettledDocument);
                         }
 
-                        iDisposables.Add(rozliczenie2);
+                        iDisposables.Add(zapisRozliczenie);
                     }
 
                     //Cechy
                     if (record.Features != null)
                     {
-                        var cecha2 = zapis.Cecha;
+                        var zapisCecha = zapis.Cecha;
                         foreach (var feature in record.Features)
                         {
-                            cecha2.Insert();
-                            cecha2["rodzaj"] = 1;
-                            cecha2["typ"] = feature;
+                            zapisCecha.Insert();
+                            zapisCecha["rodzaj"] = 1;
+                            zapisCecha["typ"] = feature;
                         }
 
-                        iDisposables.Add(cecha2);
+                        iDisposables.Add(zapisCecha);
                     }
                     //Wymiary
                     if (record.DimensionSplits != null)
@@ -1156,7 +1156,7 @@ public partial class DocumentService : FKValidationService, IDocumentService
                     SetValue(x => pozycjaVAT["Wartosc"] = x, documentIssue.CurrencyVAT.CurrencyRate?.ToString());
                     SetValue(x => pozycjaVAT["Data"] = x, documentIssue.CurrencyVAT.CurrencyRateTableDate?.Date);
                     SetValue(x => pozycjaVAT["ExtId"] = x, documentIssue.CurrencyVAT.CurrencyRateTableId?.ToString());
-                    iDisposables2.Add(pozycjaVAT);
+                    vatPositionDisposables.Add(pozycjaVAT);
                 }
                 if (documentIssue.CurrencyCIT_PIT is not null)
                 {
@@ -1167,7 +1167,7 @@ public partial class DocumentService : FKValidationService, IDocumentService
                     SetValue(x => pozycjaVAT["Wartosc"] = x, documentIssue.CurrencyCIT_PIT.CurrencyRate?.ToString());
                     SetValue(x => pozycjaVAT["Data"] = x, documentIssue.CurrencyCIT_PIT.CurrencyRateTableDate?.Date);
                     SetValue(x => pozycjaVAT["ExtId"] = x, documentIssue.CurrencyCIT_PIT.CurrencyRateTableId?.ToString());
-                    iDisposables2.Add(pozycjaVAT);
+                    vatPositionDisposables.Add(pozycjaVAT);
                 }
                 if (documentIssue.VatRegisters is not null)
                 {
@@ -1322,7 +1322,7 @@ public partial class DocumentService : FKValidationService, IDocumentService
                 powiazania?.Dispose();
                 rozliczenie?.Dispose();
                 transakcja?.Dispose();
-                iDisposables2.ForEach(x => { x?.Dispose(); });
+                vatPositionDisposables.ForEach(x => { x?.Dispose(); });
                 rejestr?.Dispose();
                 iDisposables.ForEach(x => { x?.Dispose(); });
                 zapis?.Dispose();
@@ -1434,43 +1434,43 @@ public partial class DocumentService : FKValidationService, IDocumentService
 
     #region GetDocumentTransactions
 
-    public List<TransactionDocument> GetDocumentTransactions(FilterDocumentTransactions filterDocumentSettlements)
+    public List<TransactionDocument> GetDocumentTransactions(FilterDocumentTransactions filterDocumentTransactions)
     {
         if (!ModelState.IsValid)
         {
             throw new ModelStateIsInvalidException(ModelState);
         }
 
-        if (yearDataAdapter.Value.IsExist(filterDocumentSettlements.YearId) < 0)
+        if (yearDataAdapter.Value.IsExist(filterDocumentTransactions.YearId) < 0)
         {
-            throw new YearNotFoundException(filterDocumentSettlements.YearId);
+            throw new YearNotFoundException(filterDocumentTransactions.YearId);
         }
 
         int? contractorId = null;
-        if (!string.IsNullOrEmpty(filterDocumentSettlements.ContractorCode))
+        if (!string.IsNullOrEmpty(filterDocumentTransactions.ContractorCode))
         {
-            contractorId = isExistDataAdapter.Value.IsContractorExistByCode(filterDocumentSettlements.ContractorCode);
+            contractorId = isExistDataAdapter.Value.IsContractorExistByCode(filterDocumentTransactions.ContractorCode);
         }
 
-        if (!contractorId.HasValue && filterDocumentSettlements.ContractorPosition > 0)
+        if (!contractorId.HasValue && filterDocumentTransactions.ContractorPosition > 0)
         {
-            contractorId = isExistDataAdapter.Value.IsContractorExistByPosition(filterDocumentSettlements.ContractorPosition.Value);
+            contractorId = isExistDataAdapter.Value.IsContractorExistByPosition(filterDocumentTransactions.ContractorPosition.Value);
         }
 
-        if (!contractorId.HasValue && !string.IsNullOrEmpty(filterDocumentSettlements.ContractorNip))
+        if (!contractorId.HasValue && !string.IsNullOrEmpty(filterDocumentTransactions.ContractorNip))
         {
-            contractorId = isExistDataAdapter.Value.IsContractorExistByNip(filterDocumentSettlements.ContractorNip);
+            contractorId = isExistDataAdapter.Value.IsContractorExistByNip(filterDocumentTransactions.ContractorNip);
         }
 
-        if ((!string.IsNullOrEmpty(filterDocumentSettlements.ContractorCode)
-            || filterDocumentSettlements.ContractorPosition > 0
-            || !string.IsNullOrEmpty(filterDocumentSettlements.ContractorNip))
+        if ((!string.IsNullOrEmpty(filterDocumentTransactions.ContractorCode)
+            || filterDocumentTransactions.ContractorPosition > 0
+            || !string.IsNullOrEmpty(filterDocumentTransactions.ContractorNip))
             && (!contractorId.HasValue || contractorId == 0))
         {
             throw new ContractorNotFoundException();
         }
 
-        return GetDocumentTransactions(filterDocumentSettlements, contractorId);
+        return GetDocumentTransactions(filterDocumentTransactions, contractorId);
     }
 
     private List<TransactionDocument> GetDocumentTransactions(FilterDocumentTransactions filterDocumentTransactions, int? contractorId)
