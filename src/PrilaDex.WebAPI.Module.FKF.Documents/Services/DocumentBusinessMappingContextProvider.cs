@@ -102,14 +102,14 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
 
     private BusinessObjectDocumentTypeModel GetUniqueDocumentTypeByFeature(string documentTypeFeature)
     {
-      var documentTypesWith = _fkSettingsDataAdapter.Value.GetDocumentTypeByFeature(documentTypeFeature);
+      var documentTypes = _fkSettingsDataAdapter.Value.GetDocumentTypeByFeature(documentTypeFeature);
 
-      if (documentTypesWith.Count == 1)
+      if (documentTypes.Count == 1)
       {
-        return documentTypesWith[0];
+        return documentTypes[0];
       }
 
-      if (documentTypesWith.Count == 0)
+      if (documentTypes.Count == 0)
       {
         throw new WarningException(ErrorMessages.DocumentTypeNotFoundByFeature(documentTypeFeature));
       }
@@ -119,14 +119,14 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
 
     private BusinessObjectDocumentTypeModel GetUniqueDocumentTypeByCode(string documentType)
     {
-      var documentTypesWith = _fkSettingsDataAdapter.Value.GetDocumentTypeByCode(documentType);
+      var documentTypes = _fkSettingsDataAdapter.Value.GetDocumentTypeByCode(documentType);
 
-      if (documentTypesWith.Count == 1)
+      if (documentTypes.Count == 1)
       {
-        return documentTypesWith[0];
+        return documentTypes[0];
       }
 
-      if (documentTypesWith.Count <= 0)
+      if (documentTypes.Count <= 0)
       {
         throw new WarningException(ErrorMessages.DocumentTypeNotFound(documentType));
       }
@@ -137,15 +137,15 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
     private BusinessObjectDocumentTypeModel GetUniqueDocumentTypeByCodeAndFeature(string documentType,
       string documentTypeFeature)
     {
-      var documentTypesWith =
+      var documentTypes =
         _fkSettingsDataAdapter.Value.GetDocumentTypeByCodeAndFeature(documentType, documentTypeFeature);
 
-      if (documentTypesWith.Count == 1)
+      if (documentTypes.Count == 1)
       {
-        return documentTypesWith[0];
+        return documentTypes[0];
       }
 
-      if (documentTypesWith.Count <= 0)
+      if (documentTypes.Count <= 0)
       {
         throw new WarningException(
           ErrorMessages.DocumentTypeNotFoundByCodeAndFeature(documentType, documentTypeFeature));

@@ -56,7 +56,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
 
         public DocumentIdentifier SaveNew(BusinessDocumentIssue documentIssue, enumFKDocumentCharacter character)
         {
-            int? verificatorId = null;
+            int? verificationFeatureId = null;
 
             var documentTypeSettings = GetDocumentTypeSettings(documentIssue);
 
@@ -86,10 +86,10 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
             if (documentIssue.ForManualVerification)
             {
                 var documentFeatures = featureDataAdapter.Value.GetListOfDocuments(year.Id);
-                verificatorId = documentFeatures?.FirstOrDefault(x => string.Equals(x.Name, documentTypeSettings.DocumentFeatureForVerification, StringComparison.InvariantCultureIgnoreCase))?.Oid;
+                verificationFeatureId = documentFeatures?.FirstOrDefault(x => string.Equals(x.Name, documentTypeSettings.DocumentFeatureForVerification, StringComparison.InvariantCultureIgnoreCase))?.Oid;
             }
 
-            return this.SaveNew(this.businessDocumentMapper.Map(documentIssue, documentTypeViewModel?.Character ?? character, accountingSchemeSettings, documentTypeSettings, contractorPosition, verificatorId, year.Id));
+            return this.SaveNew(this.businessDocumentMapper.Map(documentIssue, documentTypeViewModel?.Character ?? character, accountingSchemeSettings, documentTypeSettings, contractorPosition, verificationFeatureId, year.Id));
         }
 
         private DocumentIdentifier SaveNew(DocumentIssue documentIssue)
@@ -117,7 +117,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                 CRejestrVAT fRejestrVat = null;
                 CPTransakcja fTransakcja = null;
                 CPPowiazanie fPowiazanie = null;
-                List<IDisposable> transactionRecordsLikeTransactions = new List<IDisposable>();
+                List<IDisposable> toDispose = new List<IDisposable>();
 
                 try
                 {
@@ -148,9 +148,9 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                     if (documentIssue.JPK_V7Attributes != null)
                     {
                         var stringJPKV7 = string.Empty;
-                        foreach (var attrubute in Enum<enumJPK_V7DocumentAttribute>.GetFlags(documentIssue.JPK_V7Attributes.Value).Where(x => ((int)(enumJPK_V7DocumentAttribute)x) != 0))
+                        foreach (var attribute in Enum<enumJPK_V7DocumentAttribute>.GetFlags(documentIssue.JPK_V7Attributes.Value).Where(x => ((int)(enumJPK_V7DocumentAttribute)x) != 0))
                         {
-                            stringJPKV7 += $"{attrubute.ToString()},";
+                            stringJPKV7 += $"{attribute.ToString()},";
                         }
 
                         stringJPKV7 = stringJPKV7.TrimEnd(',');
@@ -173,15 +173,15 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                         fZapis.Insert();
                         fZapis["synt"] = r.Account.Synthetic;
                         if (r.Account.Analytic1 > 0)
-                            fZapis["poz1"] = (object)r.Account.Analytic1;
+                            fZapis["poz1"] = r.Account.Analytic1;
                         if (r.Account.Analytic2 > 0)
-                            fZapis["poz2"] = (object)r.Account.Analytic2;
+                            fZapis["poz2"] = r.Account.Analytic2;
                         if (r.Account.Analytic3 > 0)
-                            fZapis["poz3"] = (object)r.Account.Analytic3;
+                            fZapis["poz3"] = r.Account.Analytic3;
                         if (r.Account.Analytic4 > 0)
-                            fZapis["poz4"] = (object)r.Account.Analytic4;
+                            fZapis["poz4"] = r.Account.Analytic4;
                         if (r.Account.Analytic5 > 0)
-                            fZapis["poz5"] = (object)r.Account.Analytic5;
+                            fZapis["poz5"] = r.Account.Analytic5;
                         fZapis["pozycja"] = r.No;
                         fZapis["rozbicie"] = r.SplitNo;
                         fZapis["strona"] = (int)r.Side;
@@ -210,7 +210,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                                 fTransaction.Insert();
                                 FillTranskakcja(fTransaction, transaction);
                             }
-                            transactionRecordsLikeTransactions.Add((IDisposable)fTransaction);
+                            toDispose.Add(fTransaction);
                         }
 
                         // rozbicie na wymiary
@@ -226,7 +226,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                                     fDimension[$"WYMIAR{dimension.Index}"] = dimension.Value;
                                 }
                             }
-                            transactionRecordsLikeTransactions.Add((IDisposable)fDimension);
+                            toDispose.Add(fDimension);
                         }
                     }
 
@@ -246,9 +246,9 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                         if (vat.JPK_V7ProductGroups != null)
                         {
                             var stringJPKV7 = string.Empty;
-                            foreach (var attrubute in Enum<enumJPK_V7ProductGroup>.GetFlags(vat.JPK_V7ProductGroups.Value).Where(x => ((int)(enumJPK_V7ProductGroup)x) != 0))
+                            foreach (var productGroup in Enum<enumJPK_V7ProductGroup>.GetFlags(vat.JPK_V7ProductGroups.Value).Where(x => ((int)(enumJPK_V7ProductGroup)x) != 0))
                             {
-                                stringJPKV7 += $"{attrubute.ToString()},";
+                                stringJPKV7 += $"{productGroup.ToString()},";
                             }
 
                             stringJPKV7 = stringJPKV7.TrimEnd(',');
@@ -333,7 +333,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                     if (fTransakcja != null) ((IDisposable)fTransakcja).Dispose();
                     if (fRejestrVat != null) ((IDisposable)fRejestrVat).Dispose();
 
-                    transactionRecordsLikeTransactions.ForEach(x => x?.Dispose());
+                    toDispose.ForEach(x => x?.Dispose());
 
                     if (fZapis != null) ((IDisposable)fZapis).Dispose();
                     if (fDokument != null) ((IDisposable)fDokument).Dispose();

@@ -235,37 +235,37 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
             foreach (var vatRegistry in documentIssue.Positions
                 .GroupBy(x => new { x.VatRate, PositionType = x.PositionType }))
             {
-                var toAdd = documentTypeSettings.VatRegistries.Where(x => x.PositionType == vatRegistry.Key.PositionType).ToList();
-                if (toAdd == null || toAdd.Count == 0)
+                var registries = documentTypeSettings.VatRegistries.Where(x => x.PositionType == vatRegistry.Key.PositionType).ToList();
+                if (registries == null || registries.Count == 0)
                     continue;
 
                 //Może być kilka rejestrów vat z tym samym PositionType np. zakup odliczany i odliczony
                 var vatRegistyList = new List<DocumentVatRegisterIssue>();
-                foreach (var registry in toAdd)
+                foreach (var registry in registries)
                 {
-                    var y = new DocumentVatRegisterIssue();
-                    y.DefinitionId = registry.VatRegistryId;
+                    var vatRegister = new DocumentVatRegisterIssue();
+                    vatRegister.DefinitionId = registry.VatRegistryId;
                     //Mnożymy i zaokrąglamy wynik mnożenia
-                    y.NetValuePLN = Math.Round(vatRegistry.Sum(x => x.NetValuePLN) * registry.Multiplier, 2);
-                    y.VatValuePLN = Math.Round(vatRegistry.Sum(x => x.VatValuePLN) * registry.Multiplier, 2);
-                    y.GrossValuePLN = Math.Round(vatRegistry.Sum(x => x.GrossValuePLN) * registry.Multiplier, 2);
-                    y.VatRate = vatRegistry.Key.VatRate;
-                    foreach (var z in vatRegistry)
-                        if (z.JPK_V7ProductGroups.HasValue)
-                            if (y.JPK_V7ProductGroups.HasValue)
-                                y.JPK_V7ProductGroups = y.JPK_V7ProductGroups | z.JPK_V7ProductGroups;
-                            else y.JPK_V7ProductGroups = z.JPK_V7ProductGroups;
+                    vatRegister.NetValuePLN = Math.Round(vatRegistry.Sum(x => x.NetValuePLN) * registry.Multiplier, 2);
+                    vatRegister.VatValuePLN = Math.Round(vatRegistry.Sum(x => x.VatValuePLN) * registry.Multiplier, 2);
+                    vatRegister.GrossValuePLN = Math.Round(vatRegistry.Sum(x => x.GrossValuePLN) * registry.Multiplier, 2);
+                    vatRegister.VatRate = vatRegistry.Key.VatRate;
+                    foreach (var position in vatRegistry)
+                        if (position.JPK_V7ProductGroups.HasValue)
+                            if (vatRegister.JPK_V7ProductGroups.HasValue)
+                                vatRegister.JPK_V7ProductGroups = vatRegister.JPK_V7ProductGroups | position.JPK_V7ProductGroups;
+                            else vatRegister.JPK_V7ProductGroups = position.JPK_V7ProductGroups;
 
                     if (documentTypeSettings.VatRegistryPeriodType == SettingPeriodType.IssueDate)
-                        y.Period = documentIssue.IssueDate;
+                        vatRegister.Period = documentIssue.IssueDate;
                     else if (documentTypeSettings.VatRegistryPeriodType == SettingPeriodType.DocumentDate)
-                        y.Period = documentIssue.DocumentDate;
+                        vatRegister.Period = documentIssue.DocumentDate;
                     else if (documentTypeSettings.VatRegistryPeriodType == SettingPeriodType.OperationDate)
-                        y.Period = documentIssue.OperationDate;
+                        vatRegister.Period = documentIssue.OperationDate;
                     else if (documentTypeSettings.VatRegistryPeriodType == SettingPeriodType.ReceiptDate)
-                        y.Period = documentIssue.ReceiptDate;
+                        vatRegister.Period = documentIssue.ReceiptDate;
 
-                    vatRegistyList.Add(y);
+                    vatRegistyList.Add(vatRegister);
                 }
 
                 //!!!dostosowanie wartości do pozycji ewidencji - po zaokrągleniu rozkładamy różnice na obecny rejestr
@@ -290,12 +290,12 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
                    )
                 {
                     //Modelka innego dokumentu
-                    foreach (var x in documentIssue.Corrections)
+                    foreach (var correction in documentIssue.Corrections)
                     {
-                        DocumentRelationIssue y = new DocumentRelationIssue();
-                        y.DocumentNumber = x.DocumentNumber;
-                        y.DocumentDate = x.DocumentDate;
-                        result.Add(y);
+                        DocumentRelationIssue relation = new DocumentRelationIssue();
+                        relation.DocumentNumber = correction.DocumentNumber;
+                        relation.DocumentDate = correction.DocumentDate;
+                        result.Add(relation);
                     }
                 }
             }
@@ -322,7 +322,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
                         ? SettingSide.Credit
                         : SettingSide.Debit;
 
-                    var dictAccountingScheme = new PositionWithRecord { RecordsCredit = new List<RecordModel>(), RecordsDebit = new List<RecordModel>(), Position = positionIndex };
+                    var positionWithRecord = new PositionWithRecord { RecordsCredit = new List<RecordModel>(), RecordsDebit = new List<RecordModel>(), Position = positionIndex };
 
                     //Dla wszystkich rodzajów zapisów definiujących zawartość pozycji
                     foreach (var setting in accountingSchemeSettings.Positions.Where(x => x.Position == positionIndex))
@@ -358,8 +358,6 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
                         //Zero nie - nie generujemy zerowego zapisu
                         if (plnValue != 0)
                         {
-                            decimal valuePLN = plnValue;
-
                             var account = ReplaceAccountHashes(setting.AccountNumber, documentIssue, position);
 
                             var record = new RecordModel
@@ -382,7 +380,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
                                 Dimension10 = ReplaceDimensionHashes(setting.Dimension10, position, 10),
                                 SplitSide = splitSide,
                                 Value = value,
-                                ValuePLN = valuePLN,
+                                ValuePLN = plnValue,
                                 Account = account,
                                 PositionProduct = position.Product,
                                 PositionDescription = position.Description
@@ -390,17 +388,17 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.Mappers
 
                             if (setting.Side == SettingSide.Credit)
                             {
-                                dictAccountingScheme.RecordsCredit.Add(record);
+                                positionWithRecord.RecordsCredit.Add(record);
                             }
                             else
                             {
-                                dictAccountingScheme.RecordsDebit.Add(record);
+                                positionWithRecord.RecordsDebit.Add(record);
                             }
 
                         }
                     }
-                    if (dictAccountingScheme.RecordsDebit.Count > 0 && dictAccountingScheme.RecordsCredit.Count > 0)
-                        positions.Add(dictAccountingScheme);
+                    if (positionWithRecord.RecordsDebit.Count > 0 && positionWithRecord.RecordsCredit.Count > 0)
+                        positions.Add(positionWithRecord);
                 }
             }
 

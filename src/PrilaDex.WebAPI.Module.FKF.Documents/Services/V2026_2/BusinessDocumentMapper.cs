@@ -242,9 +242,9 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
             }
 
             var account = item.Account.Split('-');
-            if (account.Length >= 1 && int.TryParse(account[0], out var analytic0))
+            if (account.Length >= 1 && int.TryParse(account[0], out var synthetic))
             {
-                modelRecord.Account.Synthetic = analytic0;
+                modelRecord.Account.Synthetic = synthetic;
             }
 
             if (account.Length >= 2 && int.TryParse(account[1], out var analytic1))
@@ -429,8 +429,7 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
             {
                 foreach (var item in documentIssue.Corrections)
                 {
-                    var rel = new DocumentRelationIssue { DocumentNumber = item.DocumentNumber, DocumentDate = item.DocumentDate };
-                    relations.Add(rel);
+                    relations.Add(new DocumentRelationIssue { DocumentNumber = item.DocumentNumber, DocumentDate = item.DocumentDate });
                 }
             }
         }
@@ -508,48 +507,48 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
                     
                 var positionRecords = _mappingContext.AccountingScheme.Positions.Where(x => x.Position == position);
 
-                SettingSide isDebitSettingSide;
+                SettingSide splitSide;
                 if (_mappingContext.AccountingScheme.Positions.Count(x => x.Position == position && x.Side == SettingSide.Debit) > 1)
                 {
-                    isDebitSettingSide = SettingSide.Debit;
+                    splitSide = SettingSide.Debit;
                 }
                 else if (_mappingContext.AccountingScheme.Positions.Count(x => x.Position == position && x.Side == SettingSide.Credit) > 1)
                 {
-                    isDebitSettingSide = SettingSide.Credit;
+                    splitSide = SettingSide.Credit;
                 }
                 else if ((_mappingContext.Character == enumFKDocumentCharacter.SaleCorrection) || (_mappingContext.Character == enumFKDocumentCharacter.FinanceCorrection))
                 {
-                    isDebitSettingSide = SettingSide.Credit;
+                    splitSide = SettingSide.Credit;
                 }
                 else
                 {
-                    isDebitSettingSide = SettingSide.Debit;
+                    splitSide = SettingSide.Debit;
                 }
                 
-                foreach (var posIndex in positionRecords)
+                foreach (var setting in positionRecords)
                 {
                     decimal value = 0;
                     decimal valuePLN = 0;
                     
-                    if (posIndex.Kind == SettingKind.Net)
+                    if (setting.Kind == SettingKind.Net)
                     {
-                        if (posIndex.PositionType == posInIssue.PositionType.GetValueOrDefault())
+                        if (setting.PositionType == posInIssue.PositionType.GetValueOrDefault())
                         {
                             valuePLN = posInIssue.NetValuePLN;
                             value = posInIssue.NetValue;
                         }
                     }
-                    else if (posIndex.Kind == SettingKind.Gross)
+                    else if (setting.Kind == SettingKind.Gross)
                     {
-                        if (posIndex.PositionType == posInIssue.PositionType.GetValueOrDefault())
+                        if (setting.PositionType == posInIssue.PositionType.GetValueOrDefault())
                         {
                             valuePLN = posInIssue.GrossValuePLN;
                             value = posInIssue.GrossValue;
                         }
                     }
-                    else if (posIndex.Kind == SettingKind.Vat)
+                    else if (setting.Kind == SettingKind.Vat)
                     {
-                        if (posIndex.PositionType == posInIssue.PositionType.GetValueOrDefault())
+                        if (setting.PositionType == posInIssue.PositionType.GetValueOrDefault())
                         {
                             valuePLN = posInIssue.VatValuePLN;
                             value = posInIssue.VatValue;
@@ -565,28 +564,28 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
                     if (valuePLN != 0)
                     {
                         string account = ReplaceAccountHashes(
-                            posIndex.AccountNumber,
+                            setting.AccountNumber,
                             documentIssue, posInIssue);
 
                         var mappedRecord = new RecordModel
                         {
-                            Position = posIndex.Position,
-                            Side = posIndex.Side,
-                            Kind = posIndex.Kind,
-                            ParallelWriteMode = posIndex.ParallelWriteMode,
-                            PositionType = posIndex.PositionType,
-                            Description = posIndex.Description,
-                            Dimension01 = ReplaceDimensionHashes(posIndex.Dimension01, posInIssue, 1),
-                            Dimension02 = ReplaceDimensionHashes(posIndex.Dimension02, posInIssue, 2),
-                            Dimension03 = ReplaceDimensionHashes(posIndex.Dimension03, posInIssue, 3),
-                            Dimension04 = ReplaceDimensionHashes(posIndex.Dimension04, posInIssue, 4),
-                            Dimension05 = ReplaceDimensionHashes(posIndex.Dimension05, posInIssue, 5),
-                            Dimension06 = ReplaceDimensionHashes(posIndex.Dimension06, posInIssue, 6),
-                            Dimension07 = ReplaceDimensionHashes(posIndex.Dimension07, posInIssue, 7),
-                            Dimension08 = ReplaceDimensionHashes(posIndex.Dimension08, posInIssue, 8),
-                            Dimension09 = ReplaceDimensionHashes(posIndex.Dimension09, posInIssue, 9),
-                            Dimension10 = ReplaceDimensionHashes(posIndex.Dimension10, posInIssue, 10),
-                            SplitSide = isDebitSettingSide,
+                            Position = setting.Position,
+                            Side = setting.Side,
+                            Kind = setting.Kind,
+                            ParallelWriteMode = setting.ParallelWriteMode,
+                            PositionType = setting.PositionType,
+                            Description = setting.Description,
+                            Dimension01 = ReplaceDimensionHashes(setting.Dimension01, posInIssue, 1),
+                            Dimension02 = ReplaceDimensionHashes(setting.Dimension02, posInIssue, 2),
+                            Dimension03 = ReplaceDimensionHashes(setting.Dimension03, posInIssue, 3),
+                            Dimension04 = ReplaceDimensionHashes(setting.Dimension04, posInIssue, 4),
+                            Dimension05 = ReplaceDimensionHashes(setting.Dimension05, posInIssue, 5),
+                            Dimension06 = ReplaceDimensionHashes(setting.Dimension06, posInIssue, 6),
+                            Dimension07 = ReplaceDimensionHashes(setting.Dimension07, posInIssue, 7),
+                            Dimension08 = ReplaceDimensionHashes(setting.Dimension08, posInIssue, 8),
+                            Dimension09 = ReplaceDimensionHashes(setting.Dimension09, posInIssue, 9),
+                            Dimension10 = ReplaceDimensionHashes(setting.Dimension10, posInIssue, 10),
+                            SplitSide = splitSide,
                             Value = value,
                             ValuePLN = valuePLN,
                             Account = account,
@@ -594,7 +593,7 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
                             PositionDescription = posInIssue.Description
                         };
                         
-                        if (posIndex.Side == SettingSide.Credit)
+                        if (setting.Side == SettingSide.Credit)
                             posRecord.RecordsCredit.Add(mappedRecord);
                         else
                             posRecord.RecordsDebit.Add(mappedRecord);
@@ -629,7 +628,7 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
             
             bool isDebitOperation = splitSide == SettingSide.Debit;
             
-            var addVirtualInverseRecordGroup = positionsWritedToRecord.Where(x => x.Position == positionIndex)
+            var inverseRecordGroups = positionsWritedToRecord.Where(x => x.Position == positionIndex)
                 .GroupBy(x => isDebitOperation ? 
                     new
                     {
@@ -684,33 +683,33 @@ public class BusinessDocumentMapper : IBusinessDocumentMapper
                         y.Position == positionIndex && y.Side == (isDebitOperation ? SettingSide.Credit : SettingSide.Debit))?.Description
                 });
             
-            foreach (var createVirtualRecord in addVirtualInverseRecordGroup)
+            foreach (var inverseRecordGroup in inverseRecordGroups)
             {
                 records.Add(new RecordModel()
                 {
-                    Account =createVirtualRecord.Account,
-                    Dimension01 = createVirtualRecord.Dimension01,
-                    Dimension02 = createVirtualRecord.Dimension02,
-                    Dimension03 = createVirtualRecord.Dimension03,
-                    Dimension04 = createVirtualRecord.Dimension04,
-                    Dimension05 = createVirtualRecord.Dimension05,
-                    Dimension06 = createVirtualRecord.Dimension06,
-                    Dimension07 = createVirtualRecord.Dimension07,
-                    Dimension08 = createVirtualRecord.Dimension08,
-                    Dimension09 = createVirtualRecord.Dimension09,
-                    Dimension10 = createVirtualRecord.Dimension10,
-                    Side = createVirtualRecord.Side,
-                    Kind = createVirtualRecord.Kind,
-                    PositionProduct = createVirtualRecord.PositionProduct,
-                    PositionDescription = createVirtualRecord.PositionDescription,
-                    Description = createVirtualRecord.Description,
-                    Value = createVirtualRecord.Value,
-                    ValuePLN = createVirtualRecord.ValuePLN,
+                    Account =inverseRecordGroup.Account,
+                    Dimension01 = inverseRecordGroup.Dimension01,
+                    Dimension02 = inverseRecordGroup.Dimension02,
+                    Dimension03 = inverseRecordGroup.Dimension03,
+                    Dimension04 = inverseRecordGroup.Dimension04,
+                    Dimension05 = inverseRecordGroup.Dimension05,
+                    Dimension06 = inverseRecordGroup.Dimension06,
+                    Dimension07 = inverseRecordGroup.Dimension07,
+                    Dimension08 = inverseRecordGroup.Dimension08,
+                    Dimension09 = inverseRecordGroup.Dimension09,
+                    Dimension10 = inverseRecordGroup.Dimension10,
+                    Side = inverseRecordGroup.Side,
+                    Kind = inverseRecordGroup.Kind,
+                    PositionProduct = inverseRecordGroup.PositionProduct,
+                    PositionDescription = inverseRecordGroup.PositionDescription,
+                    Description = inverseRecordGroup.Description,
+                    Value = inverseRecordGroup.Value,
+                    ValuePLN = inverseRecordGroup.ValuePLN,
                     Position = counter,
                     ParallelWriteMode = parallelWriteMode
                     });
 
-                foreach (var oppositeGroup in createVirtualRecord.Records.GroupBy(x => new
+                foreach (var oppositeGroup in inverseRecordGroup.Records.GroupBy(x => new
                          {
                              x.Account,
                              x.Kind,
