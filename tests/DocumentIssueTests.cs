@@ -31,9 +31,9 @@ namespace FKDocuments.Tests
         /// PATCH answers no message and stores nothing; POST answers 201 with the document; the 2025.1 GET finds it; a second
         /// PATCH answers the engine's duplicate-number warning naming the POSTed document only, so the first PATCH stored nothing.
         /// </summary>
-        private static JToken AddAndReadBack(string version, string job, int year, string number, Func<string, object> body)
+        private static JToken AddAndReadBack(string version, string route, int year, string number, Func<string, object> body)
         {
-            var url = $"api/v{version}/{Issue}/{job}";
+            var url = $"api/v{version}/{Issue}/{route}";
             var validated = Api.Send("PATCH", url, body(number));
             Assert.Equal(200, (int)validated.StatusCode);
             Assert.Empty(validated.Json());
@@ -152,9 +152,9 @@ namespace FKDocuments.Tests
             }
         }
 
-        private static JToken BadRequest(string method, string version, string job, object body)
+        private static JToken BadRequest(string method, string version, string route, object body)
         {
-            var response = Api.Send(method, $"api/v{version}/{Issue}/{job}", body);
+            var response = Api.Send(method, $"api/v{version}/{Issue}/{route}", body);
             Assert.Equal(400, (int)response.StatusCode);
             return response.Json()["ModelState"];
         }
@@ -240,9 +240,9 @@ namespace FKDocuments.Tests
             Api.Sql("INSERT INTO dbo.WS_FKContractors (Position, Code, Name) VALUES (@p0, @p1, 'Inny')", otherContractor, "K" + otherContractor);
             int unknownYear = 32767, unknownContractor = Api.NewId();
 
-            void NotFound(string method, string version, string job, object body, string message)
+            void NotFound(string method, string version, string route, object body, string message)
             {
-                var response = Api.Send(method, $"api/v{version}/{Issue}/{job}", body);
+                var response = Api.Send(method, $"api/v{version}/{Issue}/{route}", body);
                 Assert.Equal(404, (int)response.StatusCode);
                 Assert.Contains(message, (string)response.Json()["Message"]);
             }
