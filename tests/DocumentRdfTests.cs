@@ -39,14 +39,14 @@ namespace FKDocuments.Tests
         public void LinkAddedThenUpdatedIsHeldAsLastSent()
         {
             var (id, year, uid) = Document(Buffer);
-            const string url = "https://example.com/faktury/1?rok=2025";
+            const string url = "https://example.com/faktury/1?rok=2025&miasto=Łódź";
 
             var added = Api.Send("POST", $"api/v2026.1/FKDocumentLinks/AddNew/{id}/{year}", new { URL = url, Description = "Faktura" });
             var updated = Api.Send("PUT", $"api/v2026.0/FKDocumentLinks/Update/{id}/{year}", new { URL = url, Description = "Faktura w KSeF" });
 
             Assert.Equal(204, (int)added.StatusCode);
             Assert.Equal(204, (int)updated.StatusCode);
-            var bytes = Encoding.ASCII.GetBytes(url);
+            var bytes = Encoding.UTF8.GetBytes(url);
             Assert.Equal(new object[] { "Faktura w KSeF", bytes, Md5(bytes), int.Parse(UserId), ClientName, 1L },
                 Row("SELECT l.Description, l.Content, l.CRC, l.UserId, l.ClientName, count(*) OVER () FROM dbo.WS_FKRdfDocumentLinks l JOIN dbo.WS_FKRdfDocuments r ON r.Id = l.RdfDocumentId WHERE r.FkDocumentGuid = @p0", uid));
         }

@@ -162,6 +162,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.LanrolinFixBusinessIssue
                             var feature = document.Cecha;
                             feature.Insert();
                             feature["typ"] = item;
+                            toDispose.Add(feature);
                         }
                     }
                     record = document.Zapis;

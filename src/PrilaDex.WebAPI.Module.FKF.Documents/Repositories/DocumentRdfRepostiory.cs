@@ -237,7 +237,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Repositories
 
         private byte[] GetBytesFromUrl(string url)
         {
-            return Encoding.ASCII.GetBytes(url);
+            return Encoding.UTF8.GetBytes(url);
         }
 
         private byte[] GetBytesFromBase64(string content)

@@ -164,6 +164,7 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services
                             var docFeature = fDokument.Cecha;
                             docFeature.Insert();
                             docFeature["typ"] = feature;
+                            toDispose.Add(docFeature);
                         }
                     }
 

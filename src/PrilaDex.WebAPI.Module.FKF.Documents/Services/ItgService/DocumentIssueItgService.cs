@@ -185,7 +185,8 @@ namespace PrilaDex.WebAPI.Module.FKF.Documents.Services.ItgService
 				// Wypełniamy cechy dokumentu
 				if (documentIssue.Features != null)
 				{
-					FillDocumentFeatures(dokument.Cecha, documentIssue);
+					featureDokument = dokument.Cecha;
+					FillDocumentFeatures(featureDokument, documentIssue);
 				}
 
 				// Rozpoczynamy pracę na zapisach
